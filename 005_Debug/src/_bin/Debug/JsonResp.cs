@@ -1,0 +1,9 @@
+namespace WindowsFormsApp
+{
+    public class JsonResp
+    {
+        public bool err;
+        public string msg;
+        public object oResp;
+    }
+}
