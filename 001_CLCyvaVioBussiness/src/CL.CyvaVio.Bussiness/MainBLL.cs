@@ -301,7 +301,7 @@ namespace CL.CyvaVio.Bussiness
             short result;
 
             string mask = "Lic32_" + _itemAnio.ToString().Substring(2);
-            List<string> res = Util.Util.ObtenerHRArchivosExe(@"BIN\", mask);
+            List<ArchivoLocal> res = Util.Util.ObtenerHRArchivosExe(@"BIN\", mask);
             if (res.Count > 0)
             {
                 int actualizacionesPendiente = 0;

@@ -5,6 +5,7 @@ namespace CL.CyvaVio.Entity
         public int? Id { get; set; }
         public string Anio { get; set; }
         public string NombreCorto { get; set; }
+        public string NombreDescripcion { get; set; }
         public string VersionInstalada { get; set; }
         public string VersionDisponible { get; set; }
         public int? NroDescarga { get; set; }
@@ -12,6 +13,12 @@ namespace CL.CyvaVio.Entity
         public int? EstadoModulo { get; set; }
         public int? EstadoWorker { get; set; }
         public string FechaOperacion { get; set; }
+
+        public enum WorkerEstado
+        {
+            DisponibleParaDescargar = 3,
+            Instalado = 6
+        }
 
     }
 }

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 
 // ReSharper disable once CheckNamespace
-namespace WindowsFormsApp
+namespace CL.CyvaVio.Util
 {
     public class AutoClosingMessageBox
     {

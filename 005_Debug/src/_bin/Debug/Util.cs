@@ -19,10 +19,11 @@ using Label = System.Windows.Forms.Label;
 using Microsoft.VisualBasic.FileIO;
 using Microsoft.VisualBasic;
 using File = System.IO.File;
+using CL.CyvaVio.Entity;
 
-namespace WindowsFormsApp
+namespace CL.CyvaVio.Util
 {
-    public static class Util
+    public static partial class Util
     {
         [DllImport("kernel32.dll")]
         private static extern int GetPrivateProfileString(string lpApplicationName,
@@ -577,7 +578,7 @@ namespace WindowsFormsApp
         public static bool ExisteArchivoInicioAutomatico()
         {
             return File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Startup) +
-                               @"\HRActualizacionesTool.lnk");
+                               @"\HRActualizacionesUpgradeTool.lnk");
         }
         
         

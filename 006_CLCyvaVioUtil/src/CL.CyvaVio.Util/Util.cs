@@ -1,0 +1,184 @@
+using CL.CyvaVio.Entity;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+
+namespace CL.CyvaVio.Util
+{
+    public static partial class Util
+    {
+        public static class Variables
+        {
+            public static string RutaInstalacionHR { get => Util.RutaInstalacionHR; set => Util.RutaInstalacionHR = value; }
+        }
+
+        public static class WorkerParams
+        {
+            public static Dictionary<string, string> WorkerPool = new Dictionary<string, string>();
+
+            public static string token { get => Util.token; set => Util.token = value; }
+        }
+
+        public static class Enumeraciones
+        {
+            public enum ModuloEstado
+            {
+                NoInstalado = 1,
+                NoLicenciado = 2,
+                ActualizacionPendiente = 3,
+                Instalado = 4
+            }
+        }
+
+        //Simbologia estado productos (pestaña INFORMACIÓN)
+        public static Color ObtieneColor(string moduloEstado)
+        {
+            switch (moduloEstado)
+            {
+                case "No Licenciado": return Color.LightPink;
+                case "No Instalado": return Color.Silver;
+                case "Instalado": return Color.LightGreen;
+                case "ActualizacionPendiente": return Color.Khaki;
+                default: return SystemColors.Control;
+            }
+        }
+
+        public static string ObtieneModuloToolTip(string moduloEstado)
+        {
+            switch (moduloEstado)
+            {
+                case "No Licenciado": return "No Licenciado. A pesar que esta instalado debe activar en modulo Licencias!";
+                case "No Instalado": return "No instalado. Al presionar boton comprueba ejecutable y descarga para luego dar la opcion de instalar";
+                case "Instalado": return "Licenciado y/o actualizado con las ultimas versiones vigentes";
+                case "ActualizacionPendiente": return "Desactualizado. Esta Instalado pero faltan instalar actualizaciones, al presionar boton comprueba\r\npara luego dar la opcion de instalar";
+                default: return string.Empty;
+            }
+        }
+
+        public static string ObtieneBotonToolTip(string botonAccion)
+        {
+            switch (botonAccion)
+            {
+                case "Comprobar": return "Comprueba y descarga instalador Master para posteriormente poder instalar";
+                case "Instalar": return "Instala la version Master descargada";
+                case "Actualizar": return "Instala la version disponible descargada";
+                default: return string.Empty;
+            }
+        }
+
+        public static bool ExisteAmbienteLocalInstalado()
+        {
+            return File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\Vblnprd.ini");
+        }
+
+        public static bool EstaAppExternaAbierta(string ejecutableNombre)
+        {
+            return Process.GetProcessesByName(ejecutableNombre).Length > 0;
+        }
+
+        public static bool AbrirAppExterna(string rutaArchivo, EventHandler appExternaCerrada, string datos)
+        {
+            return AbrirAppExterna(rutaArchivo, appExternaCerrada, o => o.Arguments = datos);
+        }
+
+        public static bool AbrirAppExternaEspecial(string rutaArchivo, EventHandler appExternaCerrada, string datos)
+        {
+            return AbrirAppExterna(rutaArchivo, appExternaCerrada, o => o.Domain = datos);
+        }
+
+        private static bool AbrirAppExterna(string rutaArchivo, EventHandler appExternaCerrada, Action<ProcessStartInfo> datos)
+        {
+            try
+            {
+                Process pAppExt = new Process { EnableRaisingEvents = true, SynchronizingObject = appExternaCerrada.Target as ISynchronizeInvoke };
+                pAppExt.StartInfo.FileName = rutaArchivo;
+                datos(pAppExt.StartInfo);
+                pAppExt.Exited += appExternaCerrada;
+                return pAppExt.Start();
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public static bool DesvincularRABRAD(string ubicacion, string anio, string productoTipoRABRAD)
+        {
+            try
+            {
+                var archivos = ObtineArchivosLocal(ubicacion, "HR" + productoTipoRABRAD + anio.Substring(2), false)
+                    .Concat(ObtineArchivosLocal(ubicacion, "Enterprise", false, "xml"));
+                foreach (var archivo in archivos)
+                    archivo.Delete();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public static List<string> ObtieneCarpetasRABRAD()
+        {
+            return ObtieneCarpetas(o => o.StartsWith("RAB") || o.StartsWith("RAD"));
+        }
+
+        public static List<string> ObtieneCarpetasTraspasos()
+        {
+            return ObtieneCarpetas(o => o.Contains("TRASPASO"));
+        }
+
+        private static List<string> ObtieneCarpetas(Func<string, bool> nombreCarpeta)
+        {
+            if (!Directory.Exists(RutaInstalacionHR))
+                return new List<string>();
+            return Directory.GetDirectories(RutaInstalacionHR).Where(o => nombreCarpeta(Path.GetFileName(o).ToUpper())).ToList();
+        }
+
+        //Un modulo HR del año esta instalado cuando su instalacion trae el modulo Licencias de ese año
+        public static bool IsHRSoftwareInstalled(int itemAnio, string productoDescripcion)
+        {
+            return ObtenerHRArchivosExe("BIN\\", "Lic32_" + itemAnio.ToString().Substring(2)).Count > 0;
+        }
+
+        public static void EjecutarBat(string rutaArchivo)
+        {
+            try
+            {
+                var inicio = new ProcessStartInfo("cmd.exe", "/c \"" + rutaArchivo + "\"") { UseShellExecute = false, CreateNoWindow = true };
+                using (var proceso = Process.Start(inicio))
+                    proceso.WaitForExit();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public static List<ArchivoLocal> ObtenerHRArchivosExe()
+        {
+            return ObtenerHRArchivosExe(string.Empty, null);
+        }
+    }
+
+    public static class UtilAppCliente131
+    {
+        public enum WorkerTaskState
+        {
+            Complete = 0,
+            Cancel = 4
+        }
+    }
+
+    public static class ExtensionesString
+    {
+        //string.Split(string) de .NET Core, que .NET Framework 4.8 no tiene
+        public static string[] Split(this string texto, string separador)
+        {
+            return texto.Split(new[] { separador }, StringSplitOptions.None);
+        }
+    }
+}
