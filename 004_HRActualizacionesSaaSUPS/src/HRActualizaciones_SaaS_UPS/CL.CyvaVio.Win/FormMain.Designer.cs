@@ -91,7 +91,6 @@ namespace CL.CyvaVio.Win
             // fldrBrwsTabIniDialog
             // 
             this.fldrBrwsTabIniDialog.SelectedPath = "C:\\";
-            this.fldrBrwsTabIniDialog.UseDescriptionForTitle = true;
             // 
             // tabPage8
             // 
