@@ -101,7 +101,7 @@ namespace WindowsFormsApp
                             }
                             else
                             {
-                                DescomprimirArchivo(lastHRActualizacionesApp[5], pathActualizacionesAPP + appNombre);
+                                DescomprimirArchivo(pathActualizacionesAPP + $"{appNombre}.zip", pathActualizacionesAPP + appNombre);
                             }
                         }
                         else
@@ -244,7 +244,7 @@ namespace WindowsFormsApp
         {
             try
             {
-                string token = accessDal.ObtenerRutConsulta("HRACTUALIZACIONES", anio);
+                string token = accessDal.ObtenerRutConsulta("GLPAR", anio);
                 archivoUrl = archivoUrl + "/" + token;
 
                 using (WebClient client = new WebClient())

@@ -40,6 +40,8 @@ namespace WindowsFormsApp
             }
 
 
+            Util.ObtenerToken();
+
             hrActualizacionesInstalado = Util.ExisteArchivoInicioAutomatico();
             Util.EstableceArchivoInicioAutomatico();
 
