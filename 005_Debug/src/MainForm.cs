@@ -148,7 +148,7 @@ namespace WindowsFormsApp
                                 else
                                 {
                                     int versionHommeComarator = Util.CompareVersionStrings(estadoWorkerDescargado.VersionDisponible, itemProductoFileItem[2]);
-                                    int nroDownladComparator = estadoWorkerDescargado.NroDescarga.Value.CompareTo(itemProductoFileItem[3]);
+                                    int nroDownladComparator = estadoWorkerDescargado.NroDescarga.Value.CompareTo(int.Parse(itemProductoFileItem[3]));
                                     if (versionHommeComarator < 0)
                                     {
                                         isFindChanged = true;
@@ -168,7 +168,7 @@ namespace WindowsFormsApp
                             else
                             {
                                 int versionHommeComarator =  (estadoWorkerFinalizado == null) ? Util.CompareVersionStrings(archivoProducto.VersionHomologada, itemProductoFileItem[2]) : Util.CompareVersionStrings(estadoWorkerFinalizado.VersionInstalada, itemProductoFileItem[2]);
-                                int nroDownladComparator = (estadoWorkerFinalizado == null) ? "1".CompareTo(itemProductoFileItem[3]) : estadoWorkerFinalizado.NroDescarga.Value.CompareTo(itemProductoFileItem[3]);
+                                int nroDownladComparator = (estadoWorkerFinalizado == null) ? "1".CompareTo(itemProductoFileItem[3]) : estadoWorkerFinalizado.NroDescarga.Value.CompareTo(int.Parse(itemProductoFileItem[3]));
                                 if (versionHommeComarator < 0)
                                 {
                                     isFindChanged = true;
