@@ -30,7 +30,7 @@ namespace HRActualizaciones.Tests
         public AmbienteHR()
         {
             CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("es-CL");
-            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory); //the programs run from their folder
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof(AmbienteHR).Assembly.Location)); //the programs run from their folder
             Directory.CreateDirectory(Base + "/HR/PAR");
             Directory.CreateDirectory(Base + "/HR/HRACTUALIZACIONES/DOCS");
             File.WriteAllText(ArchivoIni, "[Key]\r\nKey1=" + Base + "/HR\r\n");
@@ -100,6 +100,22 @@ namespace HRActualizaciones.Tests
                 Application.DoEvents();
                 Thread.Sleep(50);
             }
+        }
+
+        /// <summary>Runs the body on an STA thread of its own, as the programs' main thread (not on the runner's SynchronizationContext).</summary>
+        public static void EnHiloVentanas(Action cuerpo)
+        {
+            Exception error = null;
+            var hilo = new Thread(() =>
+            {
+                try { cuerpo(); }
+                catch (Exception e) { error = e; }
+            });
+            hilo.SetApartmentState(ApartmentState.STA);
+            hilo.Start();
+            Assert.True(hilo.Join(TimeSpan.FromMinutes(3)), "the window thread did not end");
+            if (error != null)
+                throw new Exception("on the window thread", error);
         }
 
         public void Dispose()
