@@ -1,6 +1,7 @@
 using CL.CyvaVio.Data;
 using System;
 using System.CodeDom.Compiler;
+using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
@@ -102,21 +103,38 @@ namespace HRActualizaciones.Tests
             }
         }
 
-        /// <summary>Runs the body on an STA thread of its own, as the programs' main thread (not on the runner's SynchronizationContext).</summary>
+        private static readonly BlockingCollection<Action> trabajosVentanas = new BlockingCollection<Action>();
+
+        /// <summary>
+        /// Runs the body on the one STA window thread of the test run, as the programs' main thread: not on the runner's
+        /// SynchronizationContext, and always the same thread, since Mono's WinForms context posts to the first one.
+        /// </summary>
         public static void EnHiloVentanas(Action cuerpo)
         {
+            if (hiloVentanas == null)
+            {
+                hiloVentanas = new Thread(() =>
+                {
+                    foreach (Action trabajo in trabajosVentanas.GetConsumingEnumerable())
+                        trabajo();
+                }) { IsBackground = true };
+                hiloVentanas.SetApartmentState(ApartmentState.STA);
+                hiloVentanas.Start();
+            }
             Exception error = null;
-            var hilo = new Thread(() =>
+            var terminado = new ManualResetEventSlim();
+            trabajosVentanas.Add(() =>
             {
                 try { cuerpo(); }
                 catch (Exception e) { error = e; }
+                terminado.Set();
             });
-            hilo.SetApartmentState(ApartmentState.STA);
-            hilo.Start();
-            Assert.True(hilo.Join(TimeSpan.FromMinutes(3)), "the window thread did not end");
+            Assert.True(terminado.Wait(TimeSpan.FromMinutes(3)), "the window thread did not end");
             if (error != null)
                 throw new Exception("on the window thread", error);
         }
+
+        private static Thread hiloVentanas;
 
         public void Dispose()
         {

@@ -1,0 +1,120 @@
+using CL.CyvaVio.Data;
+using CL.CyvaVio.Entity;
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using MainForm = WindowsFormsApp.MainForm;
+using Xunit;
+using Util = CL.CyvaVio.Util.Util;
+
+namespace HRActualizaciones.Tests
+{
+    /// <summary>HRActualizacionesTool: MainForm with the paths its Program sets.</summary>
+    [Collection("HR")]
+    public class HerramientaTests
+    {
+        private readonly AmbienteHR ambiente;
+        private readonly AccessDal accessDal = new AccessDal();
+        private readonly string carpetaApp;
+        private MainForm mainForm;
+
+        public HerramientaTests(AmbienteHR ambiente)
+        {
+            this.ambiente = ambiente;
+            Util.RutaInstalacionHR = ambiente.RutaHR;
+            Util.RutaInstalacionHRActualizaciones = Util.RutaInstalacionHR.Remove(Util.RutaInstalacionHR.Length - 1, 1) + "ACT\\UPDATE";
+            carpetaApp = Util.RutaInstalacionHR + Util.CarpetaDescargaHRActualizacionesAPP;
+            Directory.CreateDirectory(carpetaApp);
+            Directory.CreateDirectory(Util.RutaInstalacionHRActualizaciones);
+            BorrarWorkersOcupados();
+            ambiente.EscribirVersiones("2026;REN;3.1.4;1;M;http://127.0.0.1:1/a");
+            new CL.CyvaVio.Bussiness.MainBLL(); //HRActualizaciones has made and seeded the local database
+        }
+
+        private void ConMainForm(Action cuerpo)
+        {
+            AmbienteHR.EnHiloVentanas(() =>
+            {
+                using (mainForm = new MainForm())
+                    cuerpo();
+            });
+        }
+
+        private T Control<T>(string nombre) where T : Control
+        {
+            return (T)mainForm.Controls.Find(nombre, true).Single();
+        }
+
+        private void BorrarWorkersOcupados()
+        {
+            accessDal.OpenBaseDatos("HRACTUALIZACIONES", out ADODB.Connection conexion);
+            conexion.Execute("delete from HRWorkerTask where HREstadoWorker in (2, 5)", out object registros);
+            accessDal.CloseBaseDatos(conexion);
+        }
+
+        private void InsertarWorker(int estadoWorker, DateTime fecha)
+        {
+            accessDal.InsertarWorker("HRACTUALIZACIONES", new WorkerTask { Anio = "2026", NombreCorto = "CON", EstadoWorker = estadoWorker, FechaOperacion = fecha.ToString("dd/MM/yyy HH:mm:ss") });
+        }
+
+        [Fact]
+        public void ModuleNoticesListOnlyModulesWithANewerVersion()
+        {
+            accessDal.BorrarWorker("HRACTUALIZACIONES", new WorkerTask { Anio = "2026", NombreCorto = "CON" });
+            ambiente.EscribirVersiones("2026;REN;3.1.4;1;M;http://127.0.0.1:1/a", "2026;CON;1.5.2;1;M;http://127.0.0.1:1/b", "2026;CON;1.5.2;3;M;http://127.0.0.1:1/c");
+            ConMainForm(() =>
+            {
+                mainForm.VerificaHRProdutosApp();
+                var avisos = Control<Panel>("panelHRProductos").Controls.Cast<Control>().Select(o => o.Controls[0].Text + " | " + o.Controls[1].Text);
+                Assert.Equal(new[] { "2026: HR-Contabilidad | Version disponible: 1.5.2 s3" }, avisos);
+                Assert.Equal("ver mas detalle", Control<LinkLabel>("linkLabelMensajeHRProductos").Text);
+
+                ambiente.EscribirVersiones("2026;REN;3.1.4;1;M;http://127.0.0.1:1/a");
+                mainForm.VerificaHRProdutosApp();
+                Assert.Empty(Control<Panel>("panelHRProductos").Controls);
+                Assert.Equal("sin actualizaciones disponibles por ahora", Control<LinkLabel>("linkLabelMensajeHRProductos").Text);
+            });
+        }
+
+        [Fact]
+        public void NewerAppRowIsDownloadedUnzippedAndCopiedOverTheApp()
+        {
+            string app = Util.RutaInstalacionHRActualizaciones + "\\HRActualizaciones.exe";
+            File.Copy("HRActualizaciones.exe", app, true); //version 1.2
+            byte[] nuevaApp = Encoding.ASCII.GetBytes("HRActualizaciones 1.3");
+            string url = AmbienteHR.ServirPaquete("2026_ACT_1.3.zip", ("HRActualizaciones.exe", nuevaApp));
+            ConMainForm(() =>
+            {
+                ambiente.EscribirVersiones("2026;ACT;1.2;1;A;" + url);
+                mainForm.VerificaHRActualizacionesApp();
+                Assert.Equal("Aún no hay actualizaciones disponibles.", Control<Label>("labelHRActualizacionesDesc").Text);
+
+                ambiente.EscribirVersiones("2026;ACT;1.2;1;A;" + url, "2026;ACT;1.3;1;A;" + url);
+                mainForm.VerificaHRActualizacionesApp();
+                Assert.Equal("La versión: 1.3 está ahora disponible.", Control<Label>("labelHRActualizacionesDesc").Text);
+
+                AmbienteHR.Esperar(() => Control<Label>("labelHRActualizacionesDesc").Text == "Aplicativo actualizado versión: 1.3");
+                Assert.Equal(nuevaApp, File.ReadAllBytes(app));
+                Assert.False(File.Exists(carpetaApp + "2026_ACT_1.3.zip"));
+                Assert.False(Directory.Exists(carpetaApp + "2026_ACT_1.3"));
+            });
+        }
+
+        [Fact]
+        public void RecentDownloadOrInstallBlocksTheSelfUpdate()
+        {
+            ConMainForm(() =>
+            {
+                InsertarWorker(3, DateTime.Now);
+                Assert.True(mainForm.PuedeActualizarHRActualizaciones());
+                InsertarWorker(2, DateTime.Now.AddMinutes(-40));
+                Assert.True(mainForm.PuedeActualizarHRActualizaciones());
+                InsertarWorker(5, DateTime.Now.AddMinutes(-5));
+                Assert.False(mainForm.PuedeActualizarHRActualizaciones());
+            });
+            BorrarWorkersOcupados();
+        }
+    }
+}
