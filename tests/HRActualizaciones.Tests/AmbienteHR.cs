@@ -123,13 +123,21 @@ namespace HRActualizaciones.Tests
             }
             Exception error = null;
             var terminado = new ManualResetEventSlim();
+            //the message boxes are acknowledged, as their own timer closes them on Windows
+            var aceptarMensajes = new System.Threading.Timer(estado =>
+            {
+                foreach (Form mensaje in Application.OpenForms.Cast<Form>().Where(o => o.GetType().Name == "MessageBoxForm").ToList())
+                    mensaje.BeginInvoke(new Action(mensaje.Close));
+            }, null, 500, 500);
             trabajosVentanas.Add(() =>
             {
                 try { cuerpo(); }
                 catch (Exception e) { error = e; }
                 terminado.Set();
             });
-            Assert.True(terminado.Wait(TimeSpan.FromMinutes(3)), "the window thread did not end");
+            bool termino = terminado.Wait(TimeSpan.FromMinutes(3));
+            aceptarMensajes.Dispose();
+            Assert.True(termino, "the window thread did not end");
             if (error != null)
                 throw new Exception("on the window thread", error);
         }

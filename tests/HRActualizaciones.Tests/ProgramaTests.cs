@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Util = CL.CyvaVio.Util.Util;
@@ -125,10 +124,10 @@ namespace HRActualizaciones.Tests
                 AmbienteHR.CrearExe(ambiente.RutaHR + "HRACF26.exe", "2.0.3.0");
                 var instalador = new Process { StartInfo = { FileName = ambiente.RutaHR + "HRACTUALIZACIONES\\INSTALLERS\\2026_ACF_2.0.3\\HR2026.exe", Arguments = "2026;ACF;2.0.3;4;M" } };
 
-                //it ends with a message box: the exit event runs on its own thread
-                new Thread(() => formMain.AppExternaCerrada_Event(instalador, EventArgs.Empty)) { IsBackground = true }.Start();
+                formMain.AppExternaCerrada_Event(instalador, EventArgs.Empty);
 
-                AmbienteHR.Esperar(() => accessDal.ObtenerWorker(2026, "ACF").Any(o => o.EstadoWorker == 6 && o.NroDescarga == 4));
+                Assert.Contains(accessDal.ObtenerWorker(2026, "ACF"), o => o.EstadoWorker == 6 && o.NroDescarga == 4);
+                Assert.Equal("Instalado", FilaModulo(2026, "ACF").Cells[2].Value);
                 Assert.Equal("2.0.3", accessDal.ObtenerWorker(2026, "ACF").Last(o => o.EstadoWorker == 6).VersionInstalada);
                 Assert.Equal("2.0.3", accessDal.ObtenerArchivoLocal(2026, "ACF").Single().VersionHomologada);
             });
@@ -163,8 +162,7 @@ namespace HRActualizaciones.Tests
                 var trWorker = new TR_Worker_Main();
                 object[] parametros = { null, "2026;RAD-RED;2.0.1;;M;" + url + ";True" };
 
-                //the download ends with a message box: started off the window's thread
-                new Thread(() => trWorker.DescargarDesdeURL(trWorker.carpetaInstaladoresInstaRed, parametros, true)) { IsBackground = true }.Start();
+                trWorker.DescargarDesdeURL(trWorker.carpetaInstaladoresInstaRed, parametros, true);
 
                 string descargado = ambiente.RutaHR + "HRACTUALIZACIONES\\INSTALLERS\\INSTARED\\2026_RAD-RED_2.0.1.zip";
                 AmbienteHR.Esperar(() => File.Exists(descargado) && new FileInfo(descargado).Length > 0);

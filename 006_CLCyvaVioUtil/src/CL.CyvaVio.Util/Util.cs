@@ -95,7 +95,8 @@ namespace CL.CyvaVio.Util
             try
             {
                 Process pAppExt = new Process { EnableRaisingEvents = true, SynchronizingObject = appExternaCerrada.Target as ISynchronizeInvoke };
-                pAppExt.StartInfo.FileName = rutaArchivo;
+                pAppExt.StartInfo.FileName = Path.GetFullPath(rutaArchivo);
+                pAppExt.StartInfo.WorkingDirectory = Path.GetDirectoryName(pAppExt.StartInfo.FileName);
                 datos(pAppExt.StartInfo);
                 pAppExt.Exited += appExternaCerrada;
                 return pAppExt.Start();

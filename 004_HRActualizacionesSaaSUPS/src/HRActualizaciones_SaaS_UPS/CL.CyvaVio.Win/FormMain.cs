@@ -436,6 +436,7 @@ namespace CL.CyvaVio.Win
 
         public void SetearBarraProgresoValor(string anio, string moduloNombreCorto, int porcentajeProgreso, string versionTooltip = null)
         {
+            if (InvokeRequired) { Invoke(new Action(() => SetearBarraProgresoValor(anio, moduloNombreCorto, porcentajeProgreso, versionTooltip))); return; } //los workers llaman desde otros hilos
             var dgvHRmodulo = ((DataGridView)this.Controls.Find("dgvHRmodulo_" + anio, true).FirstOrDefault());
             var rowIndex = dgvHRmodulo.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null && r.Cells[0].Value.ToString().Equals(moduloNombreCorto)).First().Index;
 
@@ -448,11 +449,13 @@ namespace CL.CyvaVio.Win
 
         public void SetearBarraProgresoModuloRedValor(int porcentajeProgreso)
         {
+            if (InvokeRequired) { Invoke(new Action(() => SetearBarraProgresoModuloRedValor(porcentajeProgreso))); return; } //los workers llaman desde otros hilos
             progressBarModuloRed.Value = porcentajeProgreso;
         }
 
         public void SetearBarraProgresoVisible(int anio, string moduloNombreCorto, bool visible)
         {
+            if (InvokeRequired) { Invoke(new Action(() => SetearBarraProgresoVisible(anio, moduloNombreCorto, visible))); return; } //los workers llaman desde otros hilos
             var dgvHRmodulo = ((DataGridView)this.Controls.Find("dgvHRmodulo_" + anio.ToString(), true).FirstOrDefault());
             var rowIndex = dgvHRmodulo.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null && r.Cells[0].Value.ToString().Equals(moduloNombreCorto)).First().Index;
             if (visible)
@@ -496,6 +499,7 @@ namespace CL.CyvaVio.Win
 
         public void SetearLabelVersion(string anio, string moduloNombreCorto, string versionInstalada, string versionDisponible)
         {
+            if (InvokeRequired) { Invoke(new Action(() => SetearLabelVersion(anio, moduloNombreCorto, versionInstalada, versionDisponible))); return; } //los workers llaman desde otros hilos
             var dgvHRmodulo = ((DataGridView)this.Controls.Find("dgvHRmodulo_" + anio, true).FirstOrDefault());
 
             try
@@ -553,6 +557,7 @@ namespace CL.CyvaVio.Win
 
         public void SetearModuloEstado(string anio, string moduloNombreCorto, short moduloEstado)
         {
+            if (InvokeRequired) { Invoke(new Action(() => SetearModuloEstado(anio, moduloNombreCorto, moduloEstado))); return; } //los workers llaman desde otros hilos
             var moduloEstadoDesc = mainNegocio.ObtenerEstadoDescripcion(moduloEstado);
             var dgvHRmodulo = ((DataGridView)this.Controls.Find("dgvHRmodulo_" + anio, true).FirstOrDefault());
             var rowIndex = dgvHRmodulo.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null && r.Cells[0].Value.ToString().Equals(moduloNombreCorto)).First().Index;
@@ -572,6 +577,7 @@ namespace CL.CyvaVio.Win
 
         public void SetearMensajesUIFinProceso(int anio, string moduloNombreCorto, int estadoWorker, bool finProceso, bool desdePocesoWorker = true)
         {            
+            if (InvokeRequired) { Invoke(new Action(() => SetearMensajesUIFinProceso(anio, moduloNombreCorto, estadoWorker, finProceso, desdePocesoWorker))); return; } //los workers llaman desde otros hilos
             var dgvHRmodulo = ((DataGridView)this.Controls.Find("dgvHRmodulo_" + anio.ToString(), true).FirstOrDefault());
             var row = dgvHRmodulo.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null && r.Cells[0].Value.ToString().Equals(moduloNombreCorto)).First();
 
@@ -645,6 +651,7 @@ namespace CL.CyvaVio.Win
 
         public void SetearMensajeFinDescargaModuloRed()
         {
+            if (InvokeRequired) { Invoke(new Action(() => SetearMensajeFinDescargaModuloRed())); return; } //los workers llaman desde otros hilos
             progressBarModuloRed.Value = 0; ;
             btnRedDescargar.Enabled = true;
             var path = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES" + "\\INSTALLERS\\INSTARED\\";
@@ -654,6 +661,7 @@ namespace CL.CyvaVio.Win
 
         public void SetearMensajeErroDescargaModuloRed()
         {
+            if (InvokeRequired) { Invoke(new Action(() => SetearMensajeErroDescargaModuloRed())); return; } //los workers llaman desde otros hilos
             progressBarModuloRed.Value = 0;
             btnRedDescargar.Enabled = true;
             AutoClosingMessageBox.Show("Error en la descarga, porfavor itente mas tarde!", "Información (mensaje se cerrara: 5 segundos...)", 4000, MessageBoxIcon.Error);
@@ -661,6 +669,7 @@ namespace CL.CyvaVio.Win
 
         public void SetearBotonAccionFormato(string anio, string moduloNombreCorto, short botonAccion)
         {
+            if (InvokeRequired) { Invoke(new Action(() => SetearBotonAccionFormato(anio, moduloNombreCorto, botonAccion))); return; } //los workers llaman desde otros hilos
             var dgvHRmodulo = ((DataGridView)this.Controls.Find("dgvHRmodulo_" + anio, true).FirstOrDefault());
             var row = dgvHRmodulo.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null && r.Cells[0].Value.ToString().Equals(moduloNombreCorto)).First();
 
@@ -848,6 +857,7 @@ namespace CL.CyvaVio.Win
 
         public void ActualizarRegistrosGrilla(int itemAnio, string moduloNombreCorto, string moduloNombreCortoReemplazo = null)
         {//este metodo se utiliza solamente para cuando cambia estado de Producto a actualizar enterprise
+            if (InvokeRequired) { Invoke(new Action(() => ActualizarRegistrosGrilla(itemAnio, moduloNombreCorto, moduloNombreCortoReemplazo))); return; } //los workers llaman desde otros hilos
 
             var dgvHRmodulo = ((DataGridView)this.Controls.Find("dgvHRmodulo_" + itemAnio.ToString(), true).FirstOrDefault());
             var row = dgvHRmodulo.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null && r.Cells[0].Value.ToString().Equals(moduloNombreCorto)).First();

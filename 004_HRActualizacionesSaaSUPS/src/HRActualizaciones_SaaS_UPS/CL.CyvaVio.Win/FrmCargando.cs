@@ -39,6 +39,23 @@ namespace CL.CyvaVio.Win
                 Close();
         }
 
+        /// <summary>
+        /// ShowCargando la abre desde una tarea: se muestra en el hilo de la ventana principal, que es el unico que crea ventanas
+        /// </summary>
+        public new DialogResult ShowDialog()
+        {
+            Form ventanaPrincipal = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            if (ventanaPrincipal == null || !ventanaPrincipal.InvokeRequired)
+                return base.ShowDialog();
+
+            ventanaPrincipal.BeginInvoke(new Action(() =>
+            {
+                if (!cancelado)
+                    Show(ventanaPrincipal);
+            }));
+            return DialogResult.None;
+        }
+
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);

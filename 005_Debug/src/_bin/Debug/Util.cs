@@ -483,8 +483,8 @@ namespace CL.CyvaVio.Util
                         pAppExt.StartInfo.Verb = "runas";
                     }
 
-                    pAppExt.StartInfo.FileName = rutaArchivo;
-                    pAppExt.StartInfo.WorkingDirectory = RutaInstalacionHRActualizaciones + "\\";
+                    pAppExt.StartInfo.FileName = Path.GetFullPath(rutaArchivo);
+                    pAppExt.StartInfo.WorkingDirectory = Path.GetFullPath(RutaInstalacionHRActualizaciones + "\\");
                     pAppExt.Start();
                 }
             }
