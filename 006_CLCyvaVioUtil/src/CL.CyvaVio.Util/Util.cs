@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 
 namespace CL.CyvaVio.Util
 {
@@ -68,6 +69,13 @@ namespace CL.CyvaVio.Util
                 case "Actualizar": return "Instala la version disponible descargada";
                 default: return string.Empty;
             }
+        }
+
+        //Mono: las ventanas se crean solo en el hilo de la ventana principal; null cuando ya se esta en el
+        public static Form VentanaPrincipalEnOtroHilo()
+        {
+            Form ventanaPrincipal = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            return ventanaPrincipal != null && ventanaPrincipal.InvokeRequired ? ventanaPrincipal : null;
         }
 
         public static bool ExisteAmbienteLocalInstalado()

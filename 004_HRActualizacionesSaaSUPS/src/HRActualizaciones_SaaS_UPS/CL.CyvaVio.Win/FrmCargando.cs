@@ -44,8 +44,8 @@ namespace CL.CyvaVio.Win
         /// </summary>
         public new DialogResult ShowDialog()
         {
-            Form ventanaPrincipal = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
-            if (ventanaPrincipal == null || !ventanaPrincipal.InvokeRequired)
+            Form ventanaPrincipal = Util.Util.VentanaPrincipalEnOtroHilo();
+            if (ventanaPrincipal == null)
                 return base.ShowDialog();
 
             ventanaPrincipal.BeginInvoke(new Action(() =>

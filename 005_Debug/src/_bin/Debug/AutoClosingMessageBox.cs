@@ -41,8 +41,8 @@ namespace CL.CyvaVio.Util
 
         public static void Show(string text, string caption, int timeout,MessageBoxIcon information)
         {
-            Form ventanaPrincipal = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
-            if (ventanaPrincipal != null && ventanaPrincipal.InvokeRequired) //las ventanas solo en el hilo de la ventana principal
+            Form ventanaPrincipal = Util.VentanaPrincipalEnOtroHilo();
+            if (ventanaPrincipal != null)
             {
                 ventanaPrincipal.Invoke(new Action(() => Show(text, caption, timeout, information)));
                 return;
