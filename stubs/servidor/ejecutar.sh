@@ -26,4 +26,5 @@ if [ -n "$key1" ]; then
   salida="${key1}ACT/$destino"
 fi
 cd "$salida"
+export PATH="$raiz/stubs/taskkill:$PATH" #taskkill.exe, which the Tool runs to close HRActualizaciones
 MONO_IOMAP=all LANG=es_CL.UTF-8 exec mono "$programa.exe"

@@ -57,13 +57,13 @@ namespace HRActualizaciones.Tests
             File.WriteAllLines(Docs + "versiones.csv", filas);
         }
 
-        /// <summary>A managed exe whose file version is the one given.</summary>
-        public static void CrearExe(string ruta, string versionArchivo)
+        /// <summary>A managed exe whose file version is the one given and whose Main runs the body given.</summary>
+        public static void CrearExe(string ruta, string versionArchivo, string cuerpoMain = "")
         {
             Directory.CreateDirectory(Path.GetDirectoryName(ruta));
             var parametros = new CompilerParameters { GenerateExecutable = true, OutputAssembly = ruta };
             var resultado = new CSharpCodeProvider().CompileAssemblyFromSource(parametros,
-                "[assembly: System.Reflection.AssemblyFileVersion(\"" + versionArchivo + "\")] class Modulo { static void Main() { } }");
+                "[assembly: System.Reflection.AssemblyFileVersion(\"" + versionArchivo + "\")] class Modulo { static void Main() { " + cuerpoMain + " } }");
             Assert.False(resultado.Errors.HasErrors);
         }
 

@@ -1,6 +1,7 @@
 using CL.CyvaVio.Data;
 using CL.CyvaVio.Entity;
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -85,17 +86,24 @@ namespace HRActualizaciones.Tests
             File.Copy("HRActualizaciones.exe", app, true); //version 1.2
             byte[] nuevaApp = Encoding.ASCII.GetBytes("HRActualizaciones 1.3");
             string url = AmbienteHR.ServirPaquete("2026_ACT_1.3.zip", ("HRActualizaciones.exe", nuevaApp));
+            string appEnEjecucion = ambiente.Base + "/abierta/HRActualizaciones.exe"; //an HRActualizaciones that runs until closed
+            AmbienteHR.CrearExe(appEnEjecucion, "1.2.0.0", "System.Threading.Thread.Sleep(120000);");
+            Process appAbierta = null;
             ConMainForm(() =>
             {
                 ambiente.EscribirVersiones("2026;ACT;1.2;1;A;" + url);
                 mainForm.VerificaHRActualizacionesApp();
                 Assert.Equal("Aún no hay actualizaciones disponibles.", Control<Label>("labelHRActualizacionesDesc").Text);
 
+                Assert.True(Util.CierraAppExterna("HRActualizaciones.exe")); //none running: goes on
+                appAbierta = Process.Start("mono", appEnEjecucion);
+                AmbienteHR.Esperar(() => Util.EstaAppExternaAbierta("HRActualizaciones"));
                 ambiente.EscribirVersiones("2026;ACT;1.2;1;A;" + url, "2026;ACT;1.3;1;A;" + url);
                 mainForm.VerificaHRActualizacionesApp();
                 Assert.Equal("La versión: 1.3 está ahora disponible.", Control<Label>("labelHRActualizacionesDesc").Text);
 
                 AmbienteHR.Esperar(() => Control<Label>("labelHRActualizacionesDesc").Text == "Aplicativo actualizado versión: 1.3");
+                Assert.True(appAbierta.HasExited, "the running HRActualizaciones was not closed");
                 Assert.Equal(nuevaApp, File.ReadAllBytes(app));
                 Assert.False(File.Exists(carpetaApp + "2026_ACT_1.3.zip"));
                 Assert.False(Directory.Exists(carpetaApp + "2026_ACT_1.3"));

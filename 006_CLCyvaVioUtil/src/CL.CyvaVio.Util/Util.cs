@@ -85,7 +85,29 @@ namespace CL.CyvaVio.Util
 
         public static bool EstaAppExternaAbierta(string ejecutableNombre)
         {
-            return Process.GetProcessesByName(ejecutableNombre).Length > 0;
+            return ObtenerProcesos(ejecutableNombre).Length > 0;
+        }
+
+        //Procesos del programa; en Mono corren como mono-sgen y su linea de comando ejecuta <nombre>.exe
+        public static Process[] ObtenerProcesos(string programaNombre)
+        {
+            IEnumerable<Process> procesos = Process.GetProcessesByName(programaNombre);
+            if (Type.GetType("Mono.Runtime") != null)
+                procesos = procesos.Concat(Process.GetProcesses().Where(o => EjecutaPrograma(o.Id, programaNombre + ".exe")));
+            return procesos.GroupBy(o => o.Id).Select(o => o.First()).ToArray();
+        }
+
+        private static bool EjecutaPrograma(int procesoId, string ejecutableNombre)
+        {
+            try
+            {
+                string programa = File.ReadAllText("/proc/" + procesoId + "/cmdline").Split('\0').Skip(1).FirstOrDefault(o => !o.StartsWith("-"));
+                return programa != null && Path.GetFileName(programa).Equals(ejecutableNombre, StringComparison.OrdinalIgnoreCase);
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
         public static bool AbrirAppExterna(string rutaArchivo, EventHandler appExternaCerrada, string datos)

@@ -19,7 +19,7 @@ namespace WindowsFormsApp
         private static void Main()
         {
             var appAlreadyRunnig = Process.GetCurrentProcess().ProcessName;
-            var procs = Process.GetProcesses().Count(p => p.ProcessName == appAlreadyRunnig);
+            var procs = Util.ObtenerProcesos(appAlreadyRunnig).Length;
 
             if (procs > 1)
             {
@@ -45,10 +45,10 @@ namespace WindowsFormsApp
             hrActualizacionesInstalado = Util.ExisteArchivoInicioAutomatico();
             Util.EstableceArchivoInicioAutomatico();
 
-            if (Process.GetProcessesByName("HRActualizaciones").Length == 0)
+            if (Util.ObtenerProcesos("HRActualizaciones").Length == 0)
             {
                 Thread.Sleep(12 * 1000); //Tmpo de 12 seg episo
-                if (Process.GetProcessesByName("HRActualizaciones").Length == 0)
+                if (Util.ObtenerProcesos("HRActualizaciones").Length == 0)
                 {
                     Util.AbrirAppExterna(Util.RutaInstalacionHRActualizaciones + "\\HRActualizaciones.exe");
                 }

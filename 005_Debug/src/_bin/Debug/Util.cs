@@ -412,7 +412,7 @@ namespace CL.CyvaVio.Util
             try
             {
                 var iprocs =
-                    Process.GetProcessesByName(ejecutableNombre.Replace(".exe", ""));
+                    ObtenerProcesos(ejecutableNombre.Replace(".exe", ""));
 
                 if (iprocs.Length > 0)
                 {
@@ -421,7 +421,7 @@ namespace CL.CyvaVio.Util
 
                 Thread.Sleep(5000);
 
-                var ret = (Process.GetProcessesByName(ejecutableNombre.Replace(".exe", "")).Length == 0);
+                var ret = (ObtenerProcesos(ejecutableNombre.Replace(".exe", "")).Length == 0);
 
                 return ret;
             }
