@@ -88,7 +88,6 @@ namespace HRActualizaciones.Tests
             string url = AmbienteHR.ServirPaquete("2026_ACT_1.3.zip", ("HRActualizaciones.exe", nuevaApp));
             string appEnEjecucion = ambiente.Base + "/abierta/HRActualizaciones.exe"; //an HRActualizaciones that runs until closed
             AmbienteHR.CrearExe(appEnEjecucion, "1.2.0.0", "System.Threading.Thread.Sleep(120000);");
-            Process appAbierta = null;
             ConMainForm(() =>
             {
                 ambiente.EscribirVersiones("2026;ACT;1.2;1;A;" + url);
@@ -96,7 +95,7 @@ namespace HRActualizaciones.Tests
                 Assert.Equal("Aún no hay actualizaciones disponibles.", Control<Label>("labelHRActualizacionesDesc").Text);
 
                 Assert.True(Util.CierraAppExterna("HRActualizaciones.exe")); //none running: goes on
-                appAbierta = Process.Start("mono", appEnEjecucion);
+                Process appAbierta = Process.Start("mono", appEnEjecucion);
                 AmbienteHR.Esperar(() => Util.EstaAppExternaAbierta("HRActualizaciones"));
                 ambiente.EscribirVersiones("2026;ACT;1.2;1;A;" + url, "2026;ACT;1.3;1;A;" + url);
                 mainForm.VerificaHRActualizacionesApp();
