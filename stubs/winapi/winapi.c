@@ -1,6 +1,6 @@
 /* Stand-in for the Windows APIs that CL.CyvaVio.Util imports, which only Windows has.
  * kernel32 GetPrivateProfileString reads the INI file for real (the path may use '\').
- * user32 FindWindow looks for the X11 window (on DISPLAY) whose title is the one given, and
+ * user32 FindWindow looks for the top-most X11 window (on DISPLAY) whose title is the one given, and
  * SendMessage(WM_CLOSE) sends it WM_DELETE_WINDOW, as its close box does; other messages do nothing.
  * Built with gcc (-lX11) as libhrwinapi.so; CL.CyvaVio.Util.dll.config maps kernel32.dll and user32.dll to it. */
 #include <X11/Xatom.h>
@@ -81,7 +81,7 @@ static Window findTitle(Display *display, Window window, Atom netName, const cha
     unsigned int count, i;
     if (hasTitle(display, window, netName, title) || hasTitle(display, window, XA_WM_NAME, title)) return window;
     if (!XQueryTree(display, window, &root, &parent, &children, &count)) return 0;
-    for (i = 0; i < count && !found; i++) found = findTitle(display, children[i], netName, title);
+    for (i = count; i > 0 && !found; i--) found = findTitle(display, children[i - 1], netName, title); /* X lists the top-most last */
     if (children) XFree(children);
     return found;
 }
