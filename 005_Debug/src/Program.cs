@@ -163,6 +163,7 @@ namespace WindowsFormsApp
             }
             catch (Exception)
             {
+                lstResultado.Clear(); //sin catalogo parcial: el llamador usa el catalogo predeterminado
                 CloseBaseDatos(connectionBase);
             }
             return lstResultado;
@@ -219,7 +220,7 @@ namespace WindowsFormsApp
                         NombreProducto = oRec.Fields[1].Value.ToString(),
                         NombreTecnico = oRec.Fields[2].Value.ToString(),
                         NombreCorto = oRec.Fields[3].Value.ToString(),
-                        Tamanio = long.Parse(oRec.Fields[4].Value.ToString()),
+                        Tamanio = oRec.Fields[4].Value == DBNull.Value ? 0 : long.Parse(oRec.Fields[4].Value.ToString()),
                         Version = oRec.Fields[5].Value.ToString(),
                         VersionHomologada = oRec.Fields[6].Value.ToString(),
                         Ubicacion = oRec.Fields[7].Value.ToString(),

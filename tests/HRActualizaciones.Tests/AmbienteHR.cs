@@ -57,13 +57,14 @@ namespace HRActualizaciones.Tests
             File.WriteAllLines(Docs + "versiones.csv", filas);
         }
 
-        /// <summary>A managed exe whose file version is the one given and whose Main runs the body given.</summary>
-        public static void CrearExe(string ruta, string versionArchivo, string cuerpoMain = "")
+        /// <summary>A managed exe whose file version (and product version, when given) is the one given and whose Main runs the body given.</summary>
+        public static void CrearExe(string ruta, string versionArchivo, string cuerpoMain = "", string versionProducto = null)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(ruta));
             var parametros = new CompilerParameters { GenerateExecutable = true, OutputAssembly = ruta };
             var resultado = new CSharpCodeProvider().CompileAssemblyFromSource(parametros,
-                "[assembly: System.Reflection.AssemblyFileVersion(\"" + versionArchivo + "\")] class Modulo { static void Main() { " + cuerpoMain + " } }");
+                "[assembly: System.Reflection.AssemblyFileVersion(\"" + versionArchivo + "\")] " +
+                (versionProducto == null ? "" : "[assembly: System.Reflection.AssemblyInformationalVersion(\"" + versionProducto + "\")] ") + "class Modulo { static void Main() { " + cuerpoMain + " } }");
             Assert.False(resultado.Errors.HasErrors);
         }
 

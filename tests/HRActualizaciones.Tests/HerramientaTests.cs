@@ -50,14 +50,38 @@ namespace HRActualizaciones.Tests
 
         private void BorrarWorkersOcupados()
         {
+            Ejecutar("delete from HRWorkerTask where HREstadoWorker in (2, 5)");
+        }
+
+        private void Ejecutar(string consulta)
+        {
             accessDal.OpenBaseDatos("HRACTUALIZACIONES", out ADODB.Connection conexion);
-            conexion.Execute("delete from HRWorkerTask where HREstadoWorker in (2, 5)", out object registros);
+            conexion.Execute(consulta, out object registros);
             accessDal.CloseBaseDatos(conexion);
+        }
+
+        private string[] Avisos()
+        {
+            return Control<Panel>("panelHRProductos").Controls.Cast<Control>().Select(o => o.Controls[0].Text + " | " + o.Controls[1].Text).ToArray();
         }
 
         private void InsertarWorker(int estadoWorker, DateTime fecha)
         {
             accessDal.InsertarWorker("HRACTUALIZACIONES", new WorkerTask { Anio = "2026", NombreCorto = "CON", EstadoWorker = estadoWorker, FechaOperacion = fecha.ToString("dd/MM/yyy HH:mm:ss") });
+        }
+
+        [Fact]
+        public void StartsBeforeHRActualizacionesHasMadeItsLocalDatabase()
+        {
+            Util.RutaInstalacionHR = ambiente.Base + "/nueva\\";
+            try
+            {
+                ConMainForm(() => Assert.Contains(mainForm.productosAnioCatalogo, o => o.NombreCorto == "REN"));
+            }
+            finally
+            {
+                Util.RutaInstalacionHR = ambiente.RutaHR;
+            }
         }
 
         [Fact]
@@ -68,9 +92,15 @@ namespace HRActualizaciones.Tests
             ConMainForm(() =>
             {
                 mainForm.VerificaHRProdutosApp();
-                var avisos = Control<Panel>("panelHRProductos").Controls.Cast<Control>().Select(o => o.Controls[0].Text + " | " + o.Controls[1].Text);
-                Assert.Equal(new[] { "2026: HR-Contabilidad | Version disponible: 1.5.2 s3" }, avisos);
+                Assert.Equal(new[] { "2026: HR-Contabilidad | Version disponible: 1.5.2 s3" }, Avisos());
                 Assert.Equal("ver mas detalle", Control<LinkLabel>("linkLabelMensajeHRProductos").Text);
+
+                ambiente.EscribirVersiones("2026;CON;1.5.2;10;M;http://127.0.0.1:1/b", "2026;CON;1.5.2;9;M;http://127.0.0.1:1/c");
+                mainForm.VerificaHRProdutosApp();
+                Assert.Equal(new[] { "2026: HR-Contabilidad | Version disponible: 1.5.2 s10" }, Avisos());
+                ambiente.EscribirVersiones("2026;CON;1.10.0;1;M;http://127.0.0.1:1/b", "2026;CON;1.9.0;1;M;http://127.0.0.1:1/c");
+                mainForm.VerificaHRProdutosApp();
+                Assert.Equal(new[] { "2026: HR-Contabilidad | Version disponible: 1.10.0 s1" }, Avisos());
 
                 ambiente.EscribirVersiones("2026;REN;3.1.4;1;M;http://127.0.0.1:1/a");
                 mainForm.VerificaHRProdutosApp();
@@ -107,6 +137,48 @@ namespace HRActualizaciones.Tests
                 Assert.False(File.Exists(carpetaApp + "2026_ACT_1.3.zip"));
                 Assert.False(Directory.Exists(carpetaApp + "2026_ACT_1.3"));
             });
+        }
+
+        [Fact]
+        public void FailedAppDownloadIsNotCopiedOverTheApp()
+        {
+            string app = Util.RutaInstalacionHRActualizaciones + "\\HRActualizaciones.exe";
+            File.Copy("HRActualizaciones.exe", app, true); //version 1.2
+            ConMainForm(() =>
+            {
+                ambiente.EscribirVersiones("2026;ACT;1.9;1;A;http://127.0.0.1:1/paquetes", "2026;ACT;1.10;1;A;http://127.0.0.1:1/paquetes");
+                File.WriteAllBytes(carpetaApp + "2026_ACT_1.10.zip", new byte[0]); //what a failed download leaves
+                mainForm.DescargaCompletada(carpetaApp + "2026_ACT_1.10.zip", carpetaApp + "2026_ACT_1.10");
+
+                mainForm.VerificaHRActualizacionesApp();
+                Assert.Equal("La versión: 1.10 está ahora disponible.", Control<Label>("labelHRActualizacionesDesc").Text);
+                Assert.Equal(File.ReadAllBytes("HRActualizaciones.exe"), File.ReadAllBytes(app));
+            });
+        }
+
+        [Fact]
+        public void NullFieldsInTheLocalTablesDoNotCutTheCatalogueOrTheInstalledModules()
+        {
+            long tamanioRenta = accessDal.ObtenerArchivoLocal(2026, "REN").Single().Tamanio;
+            Ejecutar("update HRProductos set HRActivo = null where HRNombreCorto = 'CON'");
+            Ejecutar("update HRArchivosLocal set HRTamanio = null where HRAnio = 2026 and HRNombreCorto = 'REN'");
+            try
+            {
+                ConMainForm(() =>
+                {
+                    Assert.Equal(mainForm.ObtenerTxtProductosCatalogo().Select(o => o.NombreCorto), mainForm.productosFullCatalogo.Select(o => o.NombreCorto));
+                    mainForm.VerificaHRProdutosApp();
+                    Assert.Empty(Avisos());
+                });
+                var mainBLL = new CL.CyvaVio.Bussiness.MainBLL();
+                Assert.Equal(mainBLL.ObtenerTxtProductosCatalogo().Select(o => o.NombreCorto), mainBLL.productosFullCatalogo.Select(o => o.NombreCorto));
+                Assert.NotNull(mainBLL.ObtenerArchivoLocal(2026, "REN"));
+            }
+            finally
+            {
+                Ejecutar("update HRProductos set HRActivo = True where HRNombreCorto = 'CON'");
+                Ejecutar("update HRArchivosLocal set HRTamanio = " + tamanioRenta + " where HRAnio = 2026 and HRNombreCorto = 'REN'");
+            }
         }
 
         [Fact]

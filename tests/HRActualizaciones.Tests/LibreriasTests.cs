@@ -71,6 +71,19 @@ namespace HRActualizaciones.Tests
             Assert.Equal(1, Util.CompareVersionStrings("1.2.1", "1.2"));
             Assert.Equal(-1, Util.CompareVersionStrings("1.2", "1.2.1"));
             Assert.Equal(0, Util.CompareVersionStrings("01.2", "1.2"));
+            Assert.Equal(1, Util.CompareVersionStrings("1.10", "1.9"));
+        }
+
+        [Fact]
+        public void HRExesAreListedWithoutVshostAndWithTheirFileVersion()
+        {
+            string carpeta = ambiente.Base + "/exes/";
+            AmbienteHR.CrearExe(carpeta + "HRCON26.exe", "1.5.2.3", "", "1.5.2.9");
+            AmbienteHR.CrearExe(carpeta + "HRCON26.vshost.exe", "1.5.2.3");
+
+            ArchivoLocal archivo = Util.ObtenerHRArchivosExe(carpeta, "HRCON26", false).Single();
+            Assert.Equal("HRCON26.exe", archivo.NombreTecnico);
+            Assert.Equal("1.5.2.3", archivo.VersionHomologada);
         }
 
         [Fact]

@@ -268,7 +268,7 @@ namespace CL.CyvaVio.Data
                         NombreProducto = rs.Fields[1].Value.ToString(),
                         NombreTecnico = rs.Fields[2].Value.ToString(),
                         NombreCorto = rs.Fields[3].Value.ToString(),
-                        Tamanio = long.Parse(rs.Fields[4].Value.ToString()),
+                        Tamanio = rs.Fields[4].Value == DBNull.Value ? 0 : long.Parse(rs.Fields[4].Value.ToString()),
                         Version = rs.Fields[5].Value.ToString(),
                         VersionHomologada = rs.Fields[6].Value.ToString(),
                         Ubicacion = rs.Fields[7].Value.ToString(),
@@ -305,7 +305,7 @@ namespace CL.CyvaVio.Data
                         NombreProducto = rs.Fields[1].Value.ToString(),
                         NombreTecnico = rs.Fields[2].Value.ToString(),
                         NombreCorto = rs.Fields[3].Value.ToString(),
-                        Tamanio = long.Parse(rs.Fields[4].Value.ToString()),
+                        Tamanio = rs.Fields[4].Value == DBNull.Value ? 0 : long.Parse(rs.Fields[4].Value.ToString()),
                         Version = rs.Fields[5].Value.ToString(),
                         VersionHomologada = rs.Fields[6].Value.ToString(),
                         Ubicacion = rs.Fields[7].Value.ToString(),
@@ -342,7 +342,7 @@ namespace CL.CyvaVio.Data
                         NombreProducto = rs.Fields[1].Value.ToString(),
                         NombreTecnico = rs.Fields[2].Value.ToString(),
                         NombreCorto = rs.Fields[3].Value.ToString(),
-                        Tamanio = long.Parse(rs.Fields[4].Value.ToString()),
+                        Tamanio = rs.Fields[4].Value == DBNull.Value ? 0 : long.Parse(rs.Fields[4].Value.ToString()),
                         Version = rs.Fields[5].Value.ToString(),
                         VersionHomologada = rs.Fields[6].Value.ToString(),
                         Ubicacion = rs.Fields[7].Value.ToString(),
@@ -782,6 +782,7 @@ namespace CL.CyvaVio.Data
             }
             catch
             {
+                productoList.Clear(); //sin catalogo parcial: el llamador usa el catalogo predeterminado
                 CloseBaseDatos(connectionBase);
             }
             return productoList;

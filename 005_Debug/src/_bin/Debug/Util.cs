@@ -146,7 +146,7 @@ namespace CL.CyvaVio.Util
         {
             var listadoArchivos = FormatArchivosLocal(ObtineArchivosLocal(carpeta, nombreArchivo,
                 incluyeRutaInstalacion, extensionArchivo));
-            listadoArchivos.RemoveAll(o => o.NombreProducto.Contains("vshost"));
+            listadoArchivos.RemoveAll(o => o.NombreProducto.Contains("VSHOST"));
             listadoArchivos.RemoveAll(o => o.NombreProducto.Contains("setup"));
             return listadoArchivos;
         }
@@ -182,8 +182,8 @@ namespace CL.CyvaVio.Util
 
                 versionfinal += (versionInfo.FileBuildPart > 0) ? "." + versionInfo.FileBuildPart.ToString() : "";
 
-                versionfinal += (versionInfo.ProductPrivatePart > 0)
-                    ? "." + versionInfo.ProductPrivatePart.ToString()
+                versionfinal += (versionInfo.FilePrivatePart > 0)
+                    ? "." + versionInfo.FilePrivatePart.ToString()
                     : versionfinal.Contains(".")
                         ? ""
                         : ".0";
@@ -245,7 +245,9 @@ namespace CL.CyvaVio.Util
                     break;
                 }
 
-                _icomp = String.Compare(split1[i], split2[i], StringComparison.Ordinal);
+                _icomp = int.TryParse(split1[i], out int parte1) && int.TryParse(split2[i], out int parte2)
+                    ? parte1.CompareTo(parte2)
+                    : String.Compare(split1[i], split2[i], StringComparison.Ordinal);
                 if (_icomp != 0)
                 {
                     break;
