@@ -62,6 +62,10 @@ namespace HRActualizaciones.Tests
 
             ambiente.EscribirVersiones("2026;REN;3.1.4;1;M;http://127.0.0.1:1/a");
             Assert.Equal((short)ModuloEstado.Instalado, new MainBLL().ObtenerProductoEstado(2026, "HR-Renta", false));
+
+            ambiente.EscribirVersiones("2026;CON;1.9.0;1;M;http://127.0.0.1:1/a", "2026;CON;1.10.0;1;M;http://127.0.0.1:1/b");
+            new MainBLL().ObternerVersion(2026, "CON", false, out instalada, out disponible);
+            Assert.Equal("Version disponible: 1.10.0 s1", disponible);
         }
 
         [Fact]
