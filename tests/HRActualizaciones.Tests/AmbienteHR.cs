@@ -7,6 +7,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.CSharp;
@@ -104,6 +105,9 @@ namespace HRActualizaciones.Tests
             }
         }
 
+        /// <summary>The texts of the message boxes that the window thread has shown.</summary>
+        public static readonly ConcurrentQueue<string> Mensajes = new ConcurrentQueue<string>();
+
         private static readonly BlockingCollection<Action> trabajosVentanas = new BlockingCollection<Action>();
 
         /// <summary>
@@ -128,7 +132,10 @@ namespace HRActualizaciones.Tests
             var aceptarMensajes = new System.Threading.Timer(estado =>
             {
                 foreach (Form mensaje in Application.OpenForms.Cast<Form>().Where(o => o.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    Mensajes.Enqueue((string)mensaje.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mensaje));
                     mensaje.BeginInvoke(new Action(mensaje.Close));
+                }
             }, null, 500, 500);
             trabajosVentanas.Add(() =>
             {

@@ -115,6 +115,33 @@ namespace HRActualizaciones.Tests
         }
 
         [Fact]
+        public void ModuleCheckReportsAFailedDownloadOrUnpackAsAnError()
+        {
+            ConFormMain(() =>
+            {
+                BorrarWorkers("CON");
+                ambiente.EscribirVersiones("2026;CON;1.5.3;1;M;http://127.0.0.1:1/paquetes/2026_CON_1.5.3.zip");
+                int vistos = AmbienteHR.Mensajes.Count;
+                new TR_Worker_Main().TR_Worker_Comprobando(2026, "CON", false);
+                AmbienteHR.Esperar(() => AmbienteHR.Mensajes.Skip(vistos).Any(o => o.StartsWith("Error en proceso [Descargando] producto: HR-Contabilidad")));
+                Assert.Equal(4, accessDal.ObtenerWorker(2026, "CON").Last().EstadoWorker);
+
+                //the same version again with a newer download number unpacks where the first one was unpacked
+                string url = AmbienteHR.ServirPaquete("2026_CON_1.5.4.zip", ("HR2026.exe", new byte[] { 1 }));
+                ambiente.EscribirVersiones("2026;CON;1.5.4;1;M;" + url);
+                new TR_Worker_Main().TR_Worker_Comprobando(2026, "CON", false);
+                AmbienteHR.Esperar(() => accessDal.ObtenerWorker(2026, "CON").Any(o => o.EstadoWorker == 5 && o.VersionDisponible == "1.5.4")); //downloaded, offered to install
+                url = AmbienteHR.ServirPaquete("2026_CON_1.5.4.zip", ("HR2026.exe", new byte[] { 2 }));
+                ambiente.EscribirVersiones("2026;CON;1.5.4;2;M;" + url);
+                vistos = AmbienteHR.Mensajes.Count;
+                new TR_Worker_Main().TR_Worker_Comprobando(2026, "CON", false);
+                AmbienteHR.Esperar(() => AmbienteHR.Mensajes.Skip(vistos).Any(o => o.StartsWith("Error en proceso archivo [Descargado] producto: HR-Contabilidad")));
+                Assert.Equal(4, accessDal.ObtenerWorker(2026, "CON").Last().EstadoWorker);
+                Assert.False(Directory.Exists(ambiente.RutaHR + "HRACTUALIZACIONES\\INSTALLERS\\2026_CON_1.5.4"));
+            });
+        }
+
+        [Fact]
         public void InstallerExitRescansAndRecordsTheInstalledVersion()
         {
             ConFormMain(() =>
@@ -165,6 +192,18 @@ namespace HRActualizaciones.Tests
                 trWorker.DescargarDesdeURL(trWorker.carpetaInstaladoresInstaRed, parametros, true);
 
                 string descargado = ambiente.RutaHR + "HRACTUALIZACIONES\\INSTALLERS\\INSTARED\\2026_RAD-RED_2.0.1.zip";
+                AmbienteHR.Esperar(() => File.Exists(descargado) && new FileInfo(descargado).Length > 0);
+
+                int vistos = AmbienteHR.Mensajes.Count;
+                trWorker.DescargarDesdeURL(trWorker.carpetaInstaladoresInstaRed, new object[] { null, "2026;RAD-RED;2.0.2;;M;http://127.0.0.1:1/paquetes;True" }, true);
+                AmbienteHR.Esperar(() => AmbienteHR.Mensajes.Skip(vistos).Contains("Error en la descarga, porfavor itente mas tarde!"));
+
+                url = AmbienteHR.ServirPaquete("2026_RAD-RED_2.0.10.zip", ("HRRADRED26.exe", new byte[] { 4 }));
+                ambiente.EscribirVersiones("2026;RAD-RED;2.0.9;1;M;http://127.0.0.1:1/paquetes/2026_RAD-RED_2.0.9.zip", "2026;RAD-RED;2.0.10;1;M;" + url);
+                Control<ComboBox>("cmbRedAnio").SelectedItem = 2026;
+                Control<ComboBox>("cmbRedProductos").SelectedValue = "RAD-RED";
+                typeof(FormMain).GetMethod("btnRedDescargar_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(formMain, new object[] { null, EventArgs.Empty });
+                descargado = descargado.Replace("2.0.1", "2.0.10");
                 AmbienteHR.Esperar(() => File.Exists(descargado) && new FileInfo(descargado).Length > 0);
             });
         }

@@ -343,6 +343,16 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                             TR_Worker_Error(paramsWorkerError);
                         }
                     }
+                    else
+                    {
+                        //Error al abrir o extraer el paquete descargado
+                        TR_Worker_Error(paramsWorkerError);
+                    }
+                }
+                else
+                {
+                    //Error en descargas: no se encuentra el archivo descargado
+                    TR_Worker_Error(paramsWorkerError);
                 }
             }
             catch (Exception)
@@ -450,7 +460,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         int nroDescarga = int.Parse(itemArchivoVersion[3]);
                         char tipoActualizacion = char.Parse(itemArchivoVersion[4]);
                         string versionInstalada = itemArchivoVersion[5];
-                        string params_info = $"{itemAnioXML};{nombreCortoXML};{versionDisponible};{nroDescarga};{tipoActualizacion};{versionInstalada};{comprobacionManual}";
+                        string params_info = $"{itemAnioXML};{nombreCortoXML};{versionDisponible};{nroDescarga};{tipoActualizacion};{versionInstalada};{anioLicenciado}";
 
                         if (itemAnioXML == itemAnio && nombreCortoXML == nombreCorto)
                         {
@@ -552,7 +562,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     formMainInstancia.SetearMensajesUIFinProceso(itemAnio, nombreCorto, 1, true, true);
 
                     //Si se inicio por comprobacion pristino y el modulo no fue considerado: no hay version instalada, se buscaba uno que tenga version instalada (es contrario a eso), y no existe uno. Por eso confunde pristino con desactualizado
-                    string params_noAccion = $"{itemAnio};{nombreCorto};{comprobacionManual}";
+                    string params_noAccion = $"{itemAnio};{nombreCorto};{anioLicenciado}";
                     TR_Worker_NoAccion(params_noAccion);
                 }
             }
@@ -964,7 +974,9 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
         /// </summary>
         public override void DescargaCompletada(object sender, AsyncCompletedEventArgs e, string workerID, string paramsCollection)
         {
-            TR_Worker_Descargado(workerID, paramsCollection);
+            string[] paramsArray = paramsCollection.Split(";");
+            if (e.Error != null) TR_Worker_Error($"{2};{paramsArray[0]};{paramsArray[1]};{paramsArray[2]};{paramsArray[4]}");
+            else TR_Worker_Descargado(workerID, paramsCollection);
         }
 
         /// <summary>
@@ -972,7 +984,8 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
         /// </summary>
         public override void DescargaCompletadaModuloRed(object sender, AsyncCompletedEventArgs e, string paramsCollection)
         {
-            formMainInstancia.SetearMensajeFinDescargaModuloRed();
+            if (e.Error != null) DescargaErrorModuloRed();
+            else formMainInstancia.SetearMensajeFinDescargaModuloRed();
         }
 
         /// <summary>
