@@ -52,7 +52,7 @@ namespace WindowsFormsApp
             if (System.IO.File.Exists(filePath))
             {
                 var fileLines = Util.ObtenerArchivoVersiones(filePath, ";");
-                var lastHRActualizacionesApp = fileLines.Where(o => o[1] == "ACT" && o[4] == "A").OrderBy(o => o[2], Comparer<string>.Create(Util.CompareVersionStrings)).LastOrDefault();
+                var lastHRActualizacionesApp = fileLines.Where(o => o[1] == "ACT" && o[4] == "A").OrderBy(o => o[2], Util.ComparadorVersiones).LastOrDefault();
                 if (lastHRActualizacionesApp != null && archivosLocalesHRActualizaciones.Count > 0)
                 {
                     var archivoLocalHRActualizaciones = archivosLocalesHRActualizaciones.First();
@@ -135,7 +135,7 @@ namespace WindowsFormsApp
                         var estadoWorkerFinalizado = workerlocal.Where(o => o.EstadoWorker == 6).LastOrDefault();
                         var estadoWorkerDescargado = workerlocal.Where(o => o.EstadoWorker == 3).LastOrDefault();
                         var archivoProducto = archivosLocalesPorAnio.Where(o => o.NombreCorto == itemProducto.NombreCorto).FirstOrDefault();
-                        var itemProductoFileItem = fileLines.Where(o => o[0] == itemAnio.ToString() && o[1] == itemProducto.NombreCorto).OrderBy(o => o[2], Comparer<string>.Create(Util.CompareVersionStrings)).ThenBy(o => int.Parse(o[3])).LastOrDefault();
+                        var itemProductoFileItem = fileLines.Where(o => o[0] == itemAnio.ToString() && o[1] == itemProducto.NombreCorto).OrderBy(o => o[2], Util.ComparadorVersiones).ThenBy(o => int.Parse(o[3])).LastOrDefault();
                         if (itemProductoFileItem != null)
                         {
                             if (archivoProducto == null)

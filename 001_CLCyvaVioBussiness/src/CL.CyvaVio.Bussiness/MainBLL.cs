@@ -505,8 +505,8 @@ namespace CL.CyvaVio.Bussiness
                     var versiones = Util.Util.ObtenerArchivoVersiones(filePath, ";");
                     var ultimaVersionDisponibleVersion =
                             archivoLocal == null ?
-                            versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto && o[4]=='M'.ToString()).Select(o => o[2]).OrderBy(o => o, Comparer<string>.Create(Util.Util.CompareVersionStrings)).LastOrDefault() :
-                            versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto).Select(o => o[2]).OrderBy(o => o, Comparer<string>.Create(Util.Util.CompareVersionStrings)).LastOrDefault();
+                            versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto && o[4]=='M'.ToString()).Select(o => o[2]).OrderBy(o => o, Util.Util.ComparadorVersiones).LastOrDefault() :
+                            versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto).Select(o => o[2]).OrderBy(o => o, Util.Util.ComparadorVersiones).LastOrDefault();
                     if (ultimaVersionDisponibleVersion != null)
                     {
                         var ultimaVersionDisponibleNroDescarga =

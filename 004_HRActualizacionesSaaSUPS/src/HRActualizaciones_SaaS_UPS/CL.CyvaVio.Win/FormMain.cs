@@ -1657,7 +1657,7 @@ namespace CL.CyvaVio.Win
             {
                 var data = Util.Util.ObtenerArchivoVersiones(outputFileName, ";");
                 var modulo = data.Where(o => int.Parse(o[0]) == int.Parse(anioRedSeleccionado) && o[1] == productoRedSeleccionado && o[4] == ((char)TipoActualizacion.Master).ToString())
-                    .OrderBy(o => o[2], Comparer<string>.Create(Util.Util.CompareVersionStrings)).LastOrDefault();
+                    .OrderBy(o => o[2], Util.Util.ComparadorVersiones).LastOrDefault();
                 if (modulo != null)
                 {
                     int anio = int.Parse(modulo[0]);

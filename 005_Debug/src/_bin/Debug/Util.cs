@@ -223,6 +223,9 @@ namespace CL.CyvaVio.Util
             return aListFiles;
         }
 
+        //Orden de versiones por CompareVersionStrings (la mas nueva queda al final)
+        public static readonly IComparer<string> ComparadorVersiones = Comparer<string>.Create(CompareVersionStrings);
+
         public static int CompareVersionStrings(string v1, string v2)
         {
             int _icomp = -1000;
