@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 
-// ReSharper disable once CheckNamespace
 namespace CL.CyvaVio.Util
 {
     public class AutoClosingMessageBox
