@@ -8,7 +8,7 @@ programa="${1:?usage: ejecutar.sh HRActualizaciones|HRActualizacionesTool FOLDER
 carpeta="$(cd "${2:?usage: ejecutar.sh HRActualizaciones|HRActualizacionesTool FOLDER}" && pwd)"
 raiz="$(cd "$(dirname "$0")/../.." && pwd)"
 case "$programa" in
-  HRActualizaciones) salida="$raiz/004_HRActualizacionesSaaSUPS/src/HRActualizaciones_SaaS_UPS/CL.CyvaVio.Win/bin/Debug/net48"; destino=UPDATE ;;
+  HRActualizaciones) salida="$raiz/CL.CyvaVio.Win/bin/Debug/net48"; destino=UPDATE ;;
   HRActualizacionesTool) salida="$raiz/005_Debug/src/bin/Debug/net48"; destino=TOOL ;;
   *) echo "unknown program: $programa" >&2; exit 2 ;;
 esac
