@@ -9,7 +9,7 @@ carpeta="$(cd "${2:?usage: ejecutar.sh HRActualizaciones|HRActualizacionesTool F
 raiz="$(cd "$(dirname "$0")/../.." && pwd)"
 case "$programa" in
   HRActualizaciones) salida="$raiz/CL.CyvaVio.Win/bin/Debug/net48"; destino=UPDATE ;;
-  HRActualizacionesTool) salida="$raiz/005_Debug/src/bin/Debug/net48"; destino=TOOL ;;
+  HRActualizacionesTool) salida="$raiz/HRActualizacionesTool/bin/Debug/net48"; destino=TOOL ;;
   *) echo "unknown program: $programa" >&2; exit 2 ;;
 esac
 dotnet build "$raiz/HRActualizaciones.slnx" -nologo -v q
