@@ -1665,12 +1665,12 @@ namespace CL.CyvaVio.Win
                     string version = modulo[2];
                     string ubicacion = "";
                     char tipoActualizacion = char.Parse(modulo[4]);
-                    string listaExclusion = modulo[5];//string, finalizara con ';' por tanto en ejecucion de thread genera un vacio[0]                    
+                    string urlBase = modulo[5];
                     bool productoRedRemoto = true;
 
-                    var argumentos = $"{anio};{nombreCorto};{version};{ubicacion};{tipoActualizacion};{listaExclusion};{productoRedRemoto}";
-                    object[] domainEventData = { null, argumentos };                    
-                    trWorkerInstancia.DescargarDesdeURL(trWorkerInstancia.carpetaInstaladoresInstaRed, domainEventData, productoRedRemoto);
+                    var argumentos = $"{anio};{nombreCorto};{version};{ubicacion};{tipoActualizacion};{urlBase};{productoRedRemoto}";
+                    object[] parametros = { null, argumentos };
+                    trWorkerInstancia.DescargarDesdeURL(trWorkerInstancia.carpetaInstaladoresInstaRed, parametros, productoRedRemoto);
                 }
                 else
                 {

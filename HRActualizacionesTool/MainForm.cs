@@ -244,8 +244,8 @@ namespace WindowsFormsApp
         {
             try
             {
-                string token = accessDal.ObtenerRutConsulta("GLPAR", anio);
-                archivoUrl = archivoUrl + "/" + token;
+                string rut = accessDal.ObtenerRutConsulta("GLPAR", anio);
+                archivoUrl = archivoUrl + "/" + rut;
 
                 using (WebClient client = new WebClient())
                 {

@@ -448,21 +448,21 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 //-- INSERTA AL INICIO --
                 InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = itemAnio.ToString(), NombreCorto = nombreCorto, VersionInstalada = moduloLocal != null ? moduloLocal.VersionHomologada : string.Empty, EstadoModulo = estadoModulo, EstadoWorker = 1, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
-                string rutaXMLVersiones = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES\\DOCS\\versiones.csv";
-                if (File.Exists(rutaXMLVersiones))
+                string rutaArchivoVersiones = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES\\DOCS\\versiones.csv";
+                if (File.Exists(rutaArchivoVersiones))
                 {
-                    var versionesList = Util.Util.ObtenerArchivoVersiones(rutaXMLVersiones, ";");
+                    var versionesList = Util.Util.ObtenerArchivoVersiones(rutaArchivoVersiones, ";");
                     foreach (var itemArchivoVersion in versionesList)
                     {
-                        int itemAnioXML = int.Parse(itemArchivoVersion[0]);
-                        string nombreCortoXML = itemArchivoVersion[1].ToUpper();
+                        int itemAnioArchivo = int.Parse(itemArchivoVersion[0]);
+                        string nombreCortoArchivo = itemArchivoVersion[1].ToUpper();
                         string versionDisponible = itemArchivoVersion[2];
                         int nroDescarga = int.Parse(itemArchivoVersion[3]);
                         char tipoActualizacion = char.Parse(itemArchivoVersion[4]);
-                        string versionInstalada = itemArchivoVersion[5];
-                        string params_info = $"{itemAnioXML};{nombreCortoXML};{versionDisponible};{nroDescarga};{tipoActualizacion};{versionInstalada};{anioLicenciado}";
+                        string urlBase = itemArchivoVersion[5];
+                        string params_info = $"{itemAnioArchivo};{nombreCortoArchivo};{versionDisponible};{nroDescarga};{tipoActualizacion};{urlBase};{anioLicenciado}";
 
-                        if (itemAnioXML == itemAnio && nombreCortoXML == nombreCorto)
+                        if (itemAnioArchivo == itemAnio && nombreCortoArchivo == nombreCorto)
                         {
                             List<WorkerTask> workerList = ObtenerWorker(itemAnio, nombreCorto);
                             WorkerTask workerInstalado = workerList.Where(o => o.EstadoWorker == 6).LastOrDefault(); //estado: instalado
@@ -900,8 +900,8 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 //usa: itemAnio;moduloNombreCorto;versionDisponible;nroDescarga;tipoActualizacion;urlBase
 
                 string[] paramsArray = parameters[1].ToString().Split(";");
-                string apiFileName = mainNegocio.ObtenerRutConsulta(paramsArray[0]);
-                string baseUrl = paramsArray[5] + "/" + apiFileName;
+                string rut = mainNegocio.ObtenerRutConsulta(paramsArray[0]);
+                string archivoUrl = paramsArray[5] + "/" + rut;
                 string downloadableFileName = paramsArray[0] + "_" + paramsArray[1].ToUpper() + "_" + paramsArray[2] + ".zip";
 
                 using (WebClient client = new WebClient())
@@ -918,7 +918,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         client.DownloadProgressChanged += (sender, e) => DescargaProgreso(sender, e, $"{paramsArray[0]};{paramsArray[1].ToUpper()}");
                         client.DownloadFileCompleted += (sender, e) => DescargaCompletada(sender, e, parameters[0].ToString(), parameters[1].ToString());
                     }
-                    client.DownloadFileAsync(new Uri(baseUrl), carpetaRuta + downloadableFileName);
+                    client.DownloadFileAsync(new Uri(archivoUrl), carpetaRuta + downloadableFileName);
                 }
             }
             catch (WebException)
