@@ -228,7 +228,7 @@ namespace CL.CyvaVio.Bussiness
             return descripcion;
         }
 
-        public void ObternerVersion(int itemAnio, string moduloNombreCorto, bool anioLicenciado, out string versionInstalada, out string versionDisponible)
+        public void ObtenerVersion(int itemAnio, string moduloNombreCorto, bool anioLicenciado, out string versionInstalada, out string versionDisponible)
         {
             versionInstalada = "Version instalada:  -.-";
             versionDisponible = "Version disponible:  -.-";
@@ -427,31 +427,31 @@ namespace CL.CyvaVio.Bussiness
                         {                            
                             var archivoHRTemp = archivosHRTemp.First();
                             archivoHRTemp.Anio = itemAnio;
-                            bool CustomFlag;
+                            bool agregaArchivo;
 
                             if(itemProducto.IdGlpar == "7")
                             {
-                                var archiovesTemp = this.accessDal.ObtenerArchivoLocal(itemAnio, itemProducto.NombreCorto);
-                                if (archiovesTemp.Count > 0)
+                                var archivosTemp = this.accessDal.ObtenerArchivoLocal(itemAnio, itemProducto.NombreCorto);
+                                if (archivosTemp.Count > 0)
                                 {                                    
-                                    archivoHRTemp.Version = string.IsNullOrEmpty(archiovesTemp.First().Version) ? archiovesTemp.First().VersionHomologada : archiovesTemp.First().Version;
-                                    archivoHRTemp.VersionHomologada = archiovesTemp.First().VersionHomologada;
+                                    archivoHRTemp.Version = string.IsNullOrEmpty(archivosTemp.First().Version) ? archivosTemp.First().VersionHomologada : archivosTemp.First().Version;
+                                    archivoHRTemp.VersionHomologada = archivosTemp.First().VersionHomologada;
                                 }
 
                                 archivoHRTemp.NombreCorto = itemProducto.NombreCorto;
                                 archivoHRTemp.NombreProducto = itemProducto.Descripcion;
-                                CustomFlag = true;
+                                agregaArchivo = true;
                             }
                             else
                             {
                                 archivoHRTemp.NombreCorto = (itemAnio == 2021 && itemProducto.NombreCorto.Contains("RAB")) ? "RAD" : itemProducto.NombreCorto;
                                 archivoHRTemp.NombreProducto = (itemAnio == 2021 && itemProducto.Descripcion.Contains("RAB")) ? "HR-RAD" : itemProducto.Descripcion;
-                                CustomFlag = Util.Util.IsHRSoftwareInstalled(itemAnio, itemProducto.Descripcion);
+                                agregaArchivo = Util.Util.IsHRSoftwareInstalled(itemAnio, itemProducto.Descripcion);
                             }                            
 
                             archivoHRTemp.Activo = true;
                             
-                            if (CustomFlag) archivosLocal.Add(archivoHRTemp);
+                            if (agregaArchivo) archivosLocal.Add(archivoHRTemp);
                         }
                     }
                 }
@@ -543,7 +543,7 @@ namespace CL.CyvaVio.Bussiness
             bool resultado = false;
             if (archivo != null)
             {
-                resultado = Util.Util.ObtineArchivosLocal(archivo.Ubicacion, "Enterprise", false, "xml").Count > 0;
+                resultado = Util.Util.ObtieneArchivosLocal(archivo.Ubicacion, "Enterprise", false, "xml").Count > 0;
             }
 
             if (!resultado)

@@ -97,14 +97,14 @@ namespace CL.CyvaVio.Data
         /// <summary>
         /// Crear una nueva base de datos dado un nombre
         /// </summary>
-        /// <param name="nombreBaseDAtos"></param>
-        public bool CrearBaseDatos(string nombreBaseDAtos)
+        /// <param name="nombreBaseDatos"></param>
+        public bool CrearBaseDatos(string nombreBaseDatos)
         {
             var catalog = new Catalog();
             ADODB.Connection cnn;
             try
             {
-                string fullpath = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES\\BD\\" + nombreBaseDAtos + ".mdb";
+                string fullpath = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES\\BD\\" + nombreBaseDatos + ".mdb";
                 if (!File.Exists(fullpath))
                 {
                     catalog.Create("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + fullpath + "; Jet OLEDB:Database Password=<HRACTUALIZACIONES_DB_PASSWORD>;");
@@ -693,7 +693,7 @@ namespace CL.CyvaVio.Data
                 OpenBaseDatos(baseDatosNombre, out connectionBase);
                 object recordAffected;
                 connectionBase.Execute("delete from HRWorkerTask where (hrestadoworker = " + 
-                     ((int)UtilAppCliente131.WorkerTaskState.Complete).ToString() + " or hrestadoworker = " + ((int)UtilAppCliente131.WorkerTaskState.Cancel).ToString() + 
+                     ((int)UtilAppCliente.WorkerTaskState.Complete).ToString() + " or hrestadoworker = " + ((int)UtilAppCliente.WorkerTaskState.Cancel).ToString() + 
                      ") and DateValue(hrfechaoperacion) <= DateValue('" + Escapar(fechaBorradoHasta) + "')", out recordAffected);
                 
                 CloseBaseDatos(connectionBase);
@@ -796,7 +796,7 @@ namespace CL.CyvaVio.Data
 
         #region Métodos de Plus - Enterprise
 
-        public bool ColumnaExiste(string baseDatosNombre, string tablaNonbre, string columnaNombre) 
+        public bool ColumnaExiste(string baseDatosNombre, string tablaNombre, string columnaNombre) 
         {
             Connection connectionBase = null;
 
@@ -806,7 +806,7 @@ namespace CL.CyvaVio.Data
             {
                 OpenBaseDatos(baseDatosNombre, out connectionBase);
                 object recordAffected;
-                connectionBase.Execute("SELECT TOP 1 " + columnaNombre + " FROM " + tablaNonbre, out recordAffected);
+                connectionBase.Execute("SELECT TOP 1 " + columnaNombre + " FROM " + tablaNombre, out recordAffected);
             }
             catch
             {

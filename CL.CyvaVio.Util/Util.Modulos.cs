@@ -141,8 +141,8 @@ namespace CL.CyvaVio.Util
         {
             try
             {
-                var archivos = ObtineArchivosLocal(ubicacion, "HR" + productoTipoRABRAD + anio.Substring(2), false)
-                    .Concat(ObtineArchivosLocal(ubicacion, "Enterprise", false, "xml"));
+                var archivos = ObtieneArchivosLocal(ubicacion, "HR" + productoTipoRABRAD + anio.Substring(2), false)
+                    .Concat(ObtieneArchivosLocal(ubicacion, "Enterprise", false, "xml"));
                 foreach (var archivo in archivos)
                     archivo.Delete();
                 return true;
@@ -195,7 +195,7 @@ namespace CL.CyvaVio.Util
         }
     }
 
-    public static class UtilAppCliente131
+    public static class UtilAppCliente
     {
         public enum WorkerTaskState
         {

@@ -144,7 +144,7 @@ namespace CL.CyvaVio.Util
         public static List<ArchivoLocal> ObtenerHRArchivosExe(string carpeta, string nombreArchivo,
             bool incluyeRutaInstalacion = true, string extensionArchivo = "exe")
         {
-            var listadoArchivos = FormatArchivosLocal(ObtineArchivosLocal(carpeta, nombreArchivo,
+            var listadoArchivos = FormatArchivosLocal(ObtieneArchivosLocal(carpeta, nombreArchivo,
                 incluyeRutaInstalacion, extensionArchivo));
             listadoArchivos.RemoveAll(o => o.NombreProducto.Contains("VSHOST"));
             listadoArchivos.RemoveAll(o => o.NombreProducto.Contains("setup"));
@@ -196,7 +196,7 @@ namespace CL.CyvaVio.Util
             }
         }
 
-        public static List<FileInfo> ObtineArchivosLocal(string rutaCarpetaHR, string nombreArchivo = null,
+        public static List<FileInfo> ObtieneArchivosLocal(string rutaCarpetaHR, string nombreArchivo = null,
             bool incluyeRutaInstalacion = true, string extensionArchivo = "exe")
         {
             var aListFiles = new List<FileInfo>();
@@ -440,7 +440,7 @@ namespace CL.CyvaVio.Util
         {
             try
             {
-                var files = ObtineArchivosLocal(carpetaDestino, nombreArchivo, false, "zip");
+                var files = ObtieneArchivosLocal(carpetaDestino, nombreArchivo, false, "zip");
 
                 foreach (var file in files)
                 {

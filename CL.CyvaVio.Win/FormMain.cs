@@ -88,8 +88,8 @@ namespace CL.CyvaVio.Win
 
         private void EstableceProductoAnioRed(int itemAnio)
         {
-            var produtoExcluye = (itemAnio > 2020) ? "RAB" : "RAD";
-            cmbRedProductos.DataSource = mainNegocio.productosInstaRed.Where(o => !o.NombreCorto.Contains(produtoExcluye)).ToList();
+            var productoExcluye = (itemAnio > 2020) ? "RAB" : "RAD";
+            cmbRedProductos.DataSource = mainNegocio.productosInstaRed.Where(o => !o.NombreCorto.Contains(productoExcluye)).ToList();
             cmbRedProductos.ValueMember = "NombreCorto";//valor oculto del combobox
             cmbRedProductos.DisplayMember = "Descripcion";//valor visible del combobox
         }
@@ -550,7 +550,7 @@ namespace CL.CyvaVio.Win
         public void ObtenerLabelVersion(int anio, string moduloNombreCorto, bool anioLicenciado,
             out string versionInstalada, out string versionDisponible)
         {
-            mainNegocio.ObternerVersion(anio, moduloNombreCorto, anioLicenciado,
+            mainNegocio.ObtenerVersion(anio, moduloNombreCorto, anioLicenciado,
              out versionInstalada, out versionDisponible);
         }
         #endregion Versiones
@@ -575,9 +575,9 @@ namespace CL.CyvaVio.Win
             };
         }
 
-        public void SetearMensajesUIFinProceso(int anio, string moduloNombreCorto, int estadoWorker, bool finProceso, bool desdePocesoWorker = true)
+        public void SetearMensajesUIFinProceso(int anio, string moduloNombreCorto, int estadoWorker, bool finProceso, bool desdeProcesoWorker = true)
         {            
-            if (InvokeRequired) { Invoke(new Action(() => SetearMensajesUIFinProceso(anio, moduloNombreCorto, estadoWorker, finProceso, desdePocesoWorker))); return; } //los workers llaman desde otros hilos
+            if (InvokeRequired) { Invoke(new Action(() => SetearMensajesUIFinProceso(anio, moduloNombreCorto, estadoWorker, finProceso, desdeProcesoWorker))); return; } //los workers llaman desde otros hilos
             var dgvHRmodulo = ((DataGridView)this.Controls.Find("dgvHRmodulo_" + anio.ToString(), true).FirstOrDefault());
             var row = dgvHRmodulo.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null && r.Cells[0].Value.ToString().Equals(moduloNombreCorto)).First();
 
@@ -585,7 +585,7 @@ namespace CL.CyvaVio.Win
             {
                 var btnCell = (DataGridViewDisableButtonCell)row.Cells[4];
 
-                if (desdePocesoWorker)
+                if (desdeProcesoWorker)
                 {
                     switch (estadoWorker)
                     {
@@ -659,9 +659,9 @@ namespace CL.CyvaVio.Win
             Process.Start(new ProcessStartInfo() { FileName = path, UseShellExecute = true, Verb = "open" }); //abre carpeta de destino
         }
 
-        public void SetearMensajeErroDescargaModuloRed()
+        public void SetearMensajeErrorDescargaModuloRed()
         {
-            if (InvokeRequired) { Invoke(new Action(() => SetearMensajeErroDescargaModuloRed())); return; } //los workers llaman desde otros hilos
+            if (InvokeRequired) { Invoke(new Action(() => SetearMensajeErrorDescargaModuloRed())); return; } //los workers llaman desde otros hilos
             progressBarModuloRed.Value = 0;
             btnRedDescargar.Enabled = true;
             AutoClosingMessageBox.Show("Error en la descarga, porfavor itente mas tarde!", "Información (mensaje se cerrara: 5 segundos...)", 4000, MessageBoxIcon.Error);
@@ -1052,14 +1052,14 @@ namespace CL.CyvaVio.Win
         #region Events
         private void AccordionHeader_Click(object sender, EventArgs e)
         {
-            Panel perentContainer = (Panel)((Label)sender).Parent;
+            Panel parentContainer = (Panel)((Label)sender).Parent;
 
             foreach (Panel panelContainer in tlpHRmodulos.Controls)
             {
                 Label labelHeader = (Label)panelContainer.Controls[0];
                 DataGridView dgvHRmodulo = (DataGridView)panelContainer.Controls[3];
 
-                if (panelContainer.Equals(perentContainer))
+                if (panelContainer.Equals(parentContainer))
                 {
                     if (panelContainer.Height == 500)//500 is default height config from panel
                     {

@@ -117,10 +117,10 @@ namespace WindowsFormsApp
             }
         }
 
-        public void VerificaHRProdutosApp()
+        public void VerificaHRProductosApp()
         {
             this.panelHRProductos.Controls.Clear();
-            var isFindChanged = false;
+            var hayNotificaciones = false;
             var filePath = Util.RutaInstalacionHR + "HRACTUALIZACIONES\\DOCS\\versiones.csv";
             if (System.IO.File.Exists(filePath))
             {
@@ -142,23 +142,23 @@ namespace WindowsFormsApp
                             {
                                 if (estadoWorkerDescargado == null)
                                 {
-                                    isFindChanged = true;
+                                    hayNotificaciones = true;
                                     AgregarNotificacionProducto(itemAnio.ToString(), itemProducto.Descripcion, itemProductoFileItem[2] + " s" + itemProductoFileItem[3]);
                                 }
                                 else
                                 {
-                                    int versionHommeComarator = Util.CompareVersionStrings(estadoWorkerDescargado.VersionDisponible, itemProductoFileItem[2]);
-                                    int nroDownladComparator = estadoWorkerDescargado.NroDescarga.Value.CompareTo(int.Parse(itemProductoFileItem[3]));
-                                    if (versionHommeComarator < 0)
+                                    int comparacionVersion = Util.CompareVersionStrings(estadoWorkerDescargado.VersionDisponible, itemProductoFileItem[2]);
+                                    int comparacionNroDescarga = estadoWorkerDescargado.NroDescarga.Value.CompareTo(int.Parse(itemProductoFileItem[3]));
+                                    if (comparacionVersion < 0)
                                     {
-                                        isFindChanged = true;
+                                        hayNotificaciones = true;
                                         AgregarNotificacionProducto(itemAnio.ToString(), itemProducto.Descripcion, itemProductoFileItem[2] + " s" + itemProductoFileItem[3]);
                                     }
-                                    else if (versionHommeComarator == 0)
+                                    else if (comparacionVersion == 0)
                                     {
-                                        if (nroDownladComparator < 0)
+                                        if (comparacionNroDescarga < 0)
                                         {
-                                            isFindChanged = true;
+                                            hayNotificaciones = true;
                                             AgregarNotificacionProducto(itemAnio.ToString(), itemProducto.Descripcion, itemProductoFileItem[2] + " s" + itemProductoFileItem[3]);
                                         }
                                     }
@@ -167,18 +167,18 @@ namespace WindowsFormsApp
                             }
                             else
                             {
-                                int versionHommeComarator =  (estadoWorkerFinalizado == null) ? Util.CompareVersionStrings(archivoProducto.VersionHomologada, itemProductoFileItem[2]) : Util.CompareVersionStrings(estadoWorkerFinalizado.VersionInstalada, itemProductoFileItem[2]);
-                                int nroDownladComparator = (estadoWorkerFinalizado == null) ? "1".CompareTo(itemProductoFileItem[3]) : estadoWorkerFinalizado.NroDescarga.Value.CompareTo(int.Parse(itemProductoFileItem[3]));
-                                if (versionHommeComarator < 0)
+                                int comparacionVersion =  (estadoWorkerFinalizado == null) ? Util.CompareVersionStrings(archivoProducto.VersionHomologada, itemProductoFileItem[2]) : Util.CompareVersionStrings(estadoWorkerFinalizado.VersionInstalada, itemProductoFileItem[2]);
+                                int comparacionNroDescarga = (estadoWorkerFinalizado == null) ? "1".CompareTo(itemProductoFileItem[3]) : estadoWorkerFinalizado.NroDescarga.Value.CompareTo(int.Parse(itemProductoFileItem[3]));
+                                if (comparacionVersion < 0)
                                 {
-                                    isFindChanged = true;
+                                    hayNotificaciones = true;
                                     AgregarNotificacionProducto(itemAnio.ToString(), itemProducto.Descripcion, itemProductoFileItem[2] + " s" + itemProductoFileItem[3]);
                                 }
-                                else if (versionHommeComarator == 0)
+                                else if (comparacionVersion == 0)
                                 {
-                                    if (nroDownladComparator < 0)
+                                    if (comparacionNroDescarga < 0)
                                     {
-                                        isFindChanged = true;
+                                        hayNotificaciones = true;
                                         AgregarNotificacionProducto(itemAnio.ToString(), itemProducto.Descripcion, itemProductoFileItem[2] + " s" + itemProductoFileItem[3]);
                                     }
                                 }
@@ -187,7 +187,7 @@ namespace WindowsFormsApp
                     }
                 }
             }
-            if(isFindChanged)
+            if(hayNotificaciones)
             {
                 this.linkLabelMensajeHRProductos.Enabled = true;
                 this.linkLabelMensajeHRProductos.Text = "ver mas detalle";
@@ -436,24 +436,24 @@ namespace WindowsFormsApp
 
             foreach (var itemAnio in this.aniosRangoCompletoList)
             {
-                List<Producto> listmiProductos = null;
+                List<Producto> listaProductos = null;
                 string nombreModuleAB = null;
                 string nombreModuleAD = null;
                 var plusEnterprise = ObtenerPlusEnterprise(itemAnio);
                 if (plusEnterprise?.HRTipo == Char.ToString('E'))
                 {
-                    listmiProductos = this.productosFullCatalogo.Where(o => o.ProductoRed == false && o.IdGlpar != "2").ToList();
+                    listaProductos = this.productosFullCatalogo.Where(o => o.ProductoRed == false && o.IdGlpar != "2").ToList();
                     nombreModuleAB = "RAB-ENT";
                     nombreModuleAD = "RAD-ENT";
                 }                
                 else
                 {
-                    listmiProductos = this.productosFullCatalogo.Where(o => o.ProductoRed == false && o.IdGlpar != "7").ToList();
+                    listaProductos = this.productosFullCatalogo.Where(o => o.ProductoRed == false && o.IdGlpar != "7").ToList();
                     nombreModuleAB = "RAB";
                     nombreModuleAD = "RAD";
                 }
 
-                foreach (var item in listmiProductos)
+                foreach (var item in listaProductos)
                 {
                     if (item.NombreCorto != nombreModuleAB && item.NombreCorto != nombreModuleAD)
                     {
@@ -500,7 +500,7 @@ namespace WindowsFormsApp
 
         private void timer_Tick(object sender, EventArgs e)
         {
-            this.VerificaHRProdutosApp();
+            this.VerificaHRProductosApp();
             this.VerificaHRActualizacionesApp(false);
         }
     }

@@ -18,8 +18,8 @@ namespace WindowsFormsApp
         [STAThread]
         private static void Main()
         {
-            var appAlreadyRunnig = Process.GetCurrentProcess().ProcessName;
-            var procs = Util.ObtenerProcesos(appAlreadyRunnig).Length;
+            var appAlreadyRunning = Process.GetCurrentProcess().ProcessName;
+            var procs = Util.ObtenerProcesos(appAlreadyRunning).Length;
 
             if (procs > 1)
             {

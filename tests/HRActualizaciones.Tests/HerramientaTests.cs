@@ -91,19 +91,19 @@ namespace HRActualizaciones.Tests
             ambiente.EscribirVersiones("2026;REN;3.1.4;1;M;http://127.0.0.1:1/a", "2026;CON;1.5.2;1;M;http://127.0.0.1:1/b", "2026;CON;1.5.2;3;M;http://127.0.0.1:1/c");
             ConMainForm(() =>
             {
-                mainForm.VerificaHRProdutosApp();
+                mainForm.VerificaHRProductosApp();
                 Assert.Equal(new[] { "2026: HR-Contabilidad | Version disponible: 1.5.2 s3" }, Avisos());
                 Assert.Equal("ver mas detalle", Control<LinkLabel>("linkLabelMensajeHRProductos").Text);
 
                 ambiente.EscribirVersiones("2026;CON;1.5.2;10;M;http://127.0.0.1:1/b", "2026;CON;1.5.2;9;M;http://127.0.0.1:1/c");
-                mainForm.VerificaHRProdutosApp();
+                mainForm.VerificaHRProductosApp();
                 Assert.Equal(new[] { "2026: HR-Contabilidad | Version disponible: 1.5.2 s10" }, Avisos());
                 ambiente.EscribirVersiones("2026;CON;1.10.0;1;M;http://127.0.0.1:1/b", "2026;CON;1.9.0;1;M;http://127.0.0.1:1/c");
-                mainForm.VerificaHRProdutosApp();
+                mainForm.VerificaHRProductosApp();
                 Assert.Equal(new[] { "2026: HR-Contabilidad | Version disponible: 1.10.0 s1" }, Avisos());
 
                 ambiente.EscribirVersiones("2026;REN;3.1.4;1;M;http://127.0.0.1:1/a");
-                mainForm.VerificaHRProdutosApp();
+                mainForm.VerificaHRProductosApp();
                 Assert.Empty(Control<Panel>("panelHRProductos").Controls);
                 Assert.Equal("sin actualizaciones disponibles por ahora", Control<LinkLabel>("linkLabelMensajeHRProductos").Text);
             });
@@ -167,7 +167,7 @@ namespace HRActualizaciones.Tests
                 ConMainForm(() =>
                 {
                     Assert.Equal(mainForm.ObtenerTxtProductosCatalogo().Select(o => o.NombreCorto), mainForm.productosFullCatalogo.Select(o => o.NombreCorto));
-                    mainForm.VerificaHRProdutosApp();
+                    mainForm.VerificaHRProductosApp();
                     Assert.Empty(Avisos());
                 });
                 var mainBLL = new CL.CyvaVio.Bussiness.MainBLL();

@@ -53,10 +53,10 @@ namespace HRActualizaciones.Tests
             Assert.Equal((short)ModuloEstado.ActualizacionPendiente, mainBLL.ObtenerProductoEstado(2026, "HR-Renta", false));
             Assert.Equal((short)ModuloEstado.NoInstalado, mainBLL.ObtenerProductoEstado(2026, "HR-Contabilidad", false));
             Assert.Equal("No Instalado", mainBLL.ObtenerEstadoDescripcion(2026, "HR-Contabilidad", false));
-            mainBLL.ObternerVersion(2026, "REN", false, out string instalada, out string disponible);
+            mainBLL.ObtenerVersion(2026, "REN", false, out string instalada, out string disponible);
             Assert.Equal("Version instalada: 3.1.4 s1", instalada);
             Assert.Equal("Version disponible: 3.2.1 s2", disponible);
-            mainBLL.ObternerVersion(2026, "CON", false, out instalada, out disponible);
+            mainBLL.ObtenerVersion(2026, "CON", false, out instalada, out disponible);
             Assert.Equal("Version instalada:  -.-", instalada);
             Assert.Equal("Version disponible: 1.5.2 s1", disponible);
 
@@ -64,7 +64,7 @@ namespace HRActualizaciones.Tests
             Assert.Equal((short)ModuloEstado.Instalado, new MainBLL().ObtenerProductoEstado(2026, "HR-Renta", false));
 
             ambiente.EscribirVersiones("2026;CON;1.9.0;1;M;http://127.0.0.1:1/a", "2026;CON;1.10.0;1;M;http://127.0.0.1:1/b");
-            new MainBLL().ObternerVersion(2026, "CON", false, out instalada, out disponible);
+            new MainBLL().ObtenerVersion(2026, "CON", false, out instalada, out disponible);
             Assert.Equal("Version disponible: 1.10.0 s1", disponible);
         }
 

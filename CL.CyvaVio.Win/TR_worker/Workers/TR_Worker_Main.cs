@@ -267,7 +267,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 string nombreArchivo = $"{paramsArray[0]}_{paramsArray[1]}_{paramsArray[2]}";
                 string carpetaRuta = tipoActualizacion == 'M' ? carpetaInstaladores : carpetaActualizaciones;
 
-                List<FileInfo> archivosDescargados = Util.Util.ObtineArchivosLocal(carpetaRuta, nombreArchivo, false, "zip");
+                List<FileInfo> archivosDescargados = Util.Util.ObtieneArchivosLocal(carpetaRuta, nombreArchivo, false, "zip");
                 archivosDescargados = archivosDescargados.FindAll(o => o.Name.Contains(nombreArchivo));
                 string rutaDescompresionZip = $"{carpetaRuta}{nombreArchivo}";
                 short estadoModulo = mainNegocio.ObtenerArchivoLocal(int.Parse(paramsArray[0]), paramsArray[1]) == null ? (short)1 : mainNegocio.ObtenerProductoEstado_ByNombreCorto(int.Parse(paramsArray[0]), paramsArray[1], true);
@@ -289,9 +289,9 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         //Se extrajo correctamente el .zip (ahora viene la instalacion)
                         if (resultado)
                         {
-                            bool tempFolderExits = Directory.Exists(Path.GetTempPath() + "HRACTUALIZACIONESTemp");
+                            bool tempFolderExists = Directory.Exists(Path.GetTempPath() + "HRACTUALIZACIONESTemp");
 
-                            if (Util.Util.ExisteAmbienteLocalInstalado() & tempFolderExits & carpetaRuta.Contains("Temp"))
+                            if (Util.Util.ExisteAmbienteLocalInstalado() & tempFolderExists & carpetaRuta.Contains("Temp"))
                             {
                                 string destination = rutaDescompresionZip.Replace(Path.GetTempPath() + "HRACTUALIZACIONESTemp" + @"\", Util.Util.Variables.RutaInstalacionHR);
                                 Util.Util.CopiarArchivos(rutaDescompresionZip, destination, true, true);
@@ -305,10 +305,10 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
 
                                 if (estadoModulo == 3) //masterUpdated
                                 {
-                                    var tieneMasterPerodoActual = TieneMasterParaInstalarEnModuloDesactualizado(int.Parse(paramsArray[0]), paramsArray[1]);
+                                    var tieneMasterPeriodoActual = TieneMasterParaInstalarEnModuloDesactualizado(int.Parse(paramsArray[0]), paramsArray[1]);
                                     var tieneActualizacionPeriodoActual = TieneActualizacionParaInstalarEnModuloDesactualizado(int.Parse(paramsArray[0]), paramsArray[1]);
 
-                                    estadoAccion = tieneMasterPerodoActual ? (short)1 : tieneActualizacionPeriodoActual ? (short)2 : (short)5;
+                                    estadoAccion = tieneMasterPeriodoActual ? (short)1 : tieneActualizacionPeriodoActual ? (short)2 : (short)5;
                                 }
                                 else
                                 {
@@ -680,7 +680,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 bool anioLicenciado = mainNegocio.ObtenerEstadoLicenciado(int.Parse(paramsArray[0]));
                 short estadoModulo = mainNegocio.ObtenerProductoEstado_ByNombreCorto(int.Parse(paramsArray[0]), paramsArray[1], anioLicenciado);
                 string paramsWorkerError = $"{5};{paramsArray[0]};{paramsArray[1]};{paramsArray[4]};{paramsArray[2]};{paramsArray[3]}";
-                string pararmsInstalado = string.Join(";", paramsArray);
+                string paramsInstalado = string.Join(";", paramsArray);
 
                 InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = 5, EstadoModulo = estadoModulo, TipoActualizacion = paramsArray[4], VersionInstalada = workerInstalado != null ? workerInstalado.VersionInstalada : null, VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
@@ -693,7 +693,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                             if (Util.Util.CopiarArchivos(rutaArchivo, Util.Util.Variables.RutaInstalacionHR, true, true))
                             {
                                 instalado = true;
-                                TR_Worker_Instalado(pararmsInstalado);
+                                TR_Worker_Instalado(paramsInstalado);
                             }
                             else
                             {
@@ -993,7 +993,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
         /// </summary>
         public void DescargaErrorModuloRed()
         {
-            formMainInstancia.SetearMensajeErroDescargaModuloRed();
+            formMainInstancia.SetearMensajeErrorDescargaModuloRed();
         }
 
         /// <summary>
