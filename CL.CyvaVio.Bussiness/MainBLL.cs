@@ -104,7 +104,7 @@ namespace CL.CyvaVio.Bussiness
         {
             int hAnio = DateTime.Now.Year;
 
-            string filePath = Util.Util.Variables.RutaInstalacionHR + @"HRACTUALIZACIONES\DOCS\versiones.csv";
+            string filePath = Util.Util.RutaInstalacionHR + @"HRACTUALIZACIONES\DOCS\versiones.csv";
             if (File.Exists(filePath))
             {
                 var versiones = Util.Util.ObtenerArchivoVersiones(filePath, ";");
@@ -463,7 +463,7 @@ namespace CL.CyvaVio.Bussiness
         public bool VerificaVersionDesdeArchivo(int itemAnio, string nombreCorto, string versionInstalada, int nroDescarga, ArchivoLocal archivoLocal)
         {
             bool repetido = false;
-            string filePath = Util.Util.Variables.RutaInstalacionHR + @"HRACTUALIZACIONES\DOCS\versiones.csv";
+            string filePath = Util.Util.RutaInstalacionHR + @"HRACTUALIZACIONES\DOCS\versiones.csv";
             if (File.Exists(filePath))
             {
                 var versiones = Util.Util.ObtenerArchivoVersiones(filePath, ";");
@@ -499,7 +499,7 @@ namespace CL.CyvaVio.Bussiness
         public string TraeVersionDesdeArchivo(int itemAnio, string nombreCorto, ArchivoLocal archivoLocal, bool anioLicenciado)
         {
                 string versionDisponible = "";
-                string filePath = Util.Util.Variables.RutaInstalacionHR + @"HRACTUALIZACIONES\DOCS\versiones.csv";
+                string filePath = Util.Util.RutaInstalacionHR + @"HRACTUALIZACIONES\DOCS\versiones.csv";
                 if (File.Exists(filePath))
                 {
                     var versiones = Util.Util.ObtenerArchivoVersiones(filePath, ";");

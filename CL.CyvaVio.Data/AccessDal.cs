@@ -43,7 +43,7 @@ namespace CL.CyvaVio.Data
                 {
                     if (connectionBase.State == 0)
                     {
-                        String fullpath = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES\\BD\\" + baseDatoNombre + ".mdb";
+                        String fullpath = Util.Util.RutaInstalacionHR + "HRACTUALIZACIONES\\BD\\" + baseDatoNombre + ".mdb";
                          connectionBase.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + fullpath + ";Jet OLEDB:Database Password=<HRACTUALIZACIONES_DB_PASSWORD>;";
                         connectionBase.Open("","","",-1);
                         estadoDB = "OK";
@@ -53,7 +53,7 @@ namespace CL.CyvaVio.Data
                 {
                     if (connectionBase.State == 0)
                     {
-                        connectionBase.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Util.Util.Variables.RutaInstalacionHR + "PAR\\GLPAR.mdb;Jet OLEDB:Database Password=<GLPAR_DB_PASSWORD>;";
+                        connectionBase.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Util.Util.RutaInstalacionHR + "PAR\\GLPAR.mdb;Jet OLEDB:Database Password=<GLPAR_DB_PASSWORD>;";
                         connectionBase.Open("", "", "", -1);
                         estadoDB = "OK";
                     }
@@ -62,7 +62,7 @@ namespace CL.CyvaVio.Data
                 {
                     if (connectionBase.State == 0)
                     {
-                        connectionBase.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Util.Util.Variables.RutaInstalacionHR + "PAR\\BD_HR_ADMIN.mdb;Jet OLEDB:Database Password=<BDHRADMIN_DB_PASSWORD>;";
+                        connectionBase.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Util.Util.RutaInstalacionHR + "PAR\\BD_HR_ADMIN.mdb;Jet OLEDB:Database Password=<BDHRADMIN_DB_PASSWORD>;";
                         connectionBase.Open("", "", "", -1);
                         estadoDB = "OK";
                     }
@@ -71,7 +71,7 @@ namespace CL.CyvaVio.Data
                 {
                     if (connectionBase.State == 0)
                     {
-                        connectionBase.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Util.Util.Variables.RutaInstalacionHR + "PAR\\info_cert.mdb;Jet OLEDB:Database Password=<CERT_DB_PASSWORD>;";
+                        connectionBase.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Util.Util.RutaInstalacionHR + "PAR\\info_cert.mdb;Jet OLEDB:Database Password=<CERT_DB_PASSWORD>;";
                         connectionBase.Open("", "", "", -1);
                         estadoDB = "OK";
                     }
@@ -104,7 +104,7 @@ namespace CL.CyvaVio.Data
             ADODB.Connection cnn;
             try
             {
-                string fullpath = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES\\BD\\" + nombreBaseDatos + ".mdb";
+                string fullpath = Util.Util.RutaInstalacionHR + "HRACTUALIZACIONES\\BD\\" + nombreBaseDatos + ".mdb";
                 if (!File.Exists(fullpath))
                 {
                     catalog.Create("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + fullpath + "; Jet OLEDB:Database Password=<HRACTUALIZACIONES_DB_PASSWORD>;");

@@ -12,16 +12,9 @@ namespace CL.CyvaVio.Util
 {
     public static partial class Util
     {
-        public static class Variables
-        {
-            public static string RutaInstalacionHR { get => Util.RutaInstalacionHR; set => Util.RutaInstalacionHR = value; }
-        }
-
         public static class WorkerParams
         {
             public static Dictionary<string, string> WorkerPool = new Dictionary<string, string>();
-
-            public static string token { get => Util.token; set => Util.token = value; }
         }
 
         public static class Enumeraciones

@@ -410,12 +410,12 @@ namespace CL.CyvaVio.Win
             if (labelRutaInstalacion.InvokeRequired)
             {
                 labelRutaInstalacion.BeginInvoke(new Action(() =>
-                    labelRutaInstalacion.Text = Util.Util.Variables.RutaInstalacionHR.Contains("Temp") ? "Ruta aún no definida..." : Util.Util.Variables.RutaInstalacionHR
+                    labelRutaInstalacion.Text = Util.Util.RutaInstalacionHR.Contains("Temp") ? "Ruta aún no definida..." : Util.Util.RutaInstalacionHR
                 ));
             }
             else
             {
-                labelRutaInstalacion.Text = Util.Util.Variables.RutaInstalacionHR.Contains("Temp") ? "Ruta aún no definida..." : Util.Util.Variables.RutaInstalacionHR;
+                labelRutaInstalacion.Text = Util.Util.RutaInstalacionHR.Contains("Temp") ? "Ruta aún no definida..." : Util.Util.RutaInstalacionHR;
             }
         }
 
@@ -654,7 +654,7 @@ namespace CL.CyvaVio.Win
             if (InvokeRequired) { Invoke(new Action(() => SetearMensajeFinDescargaModuloRed())); return; } //los workers llaman desde otros hilos
             progressBarModuloRed.Value = 0; ;
             btnRedDescargar.Enabled = true;
-            var path = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES" + "\\INSTALLERS\\INSTARED\\";
+            var path = Util.Util.RutaInstalacionHR + "HRACTUALIZACIONES" + "\\INSTALLERS\\INSTARED\\";
             AutoClosingMessageBox.Show("Descarga completada!\r\rEs necesario copiar el archivo descargado y ejecutar en el ambiente cliente para que funcione correctamente.", "Información (mensaje se cerrara: 15 segundos...)", 12000, MessageBoxIcon.Information);
             Process.Start(new ProcessStartInfo() { FileName = path, UseShellExecute = true, Verb = "open" }); //abre carpeta de destino
         }
@@ -1186,8 +1186,8 @@ namespace CL.CyvaVio.Win
                                         {
                                             var instaladorPath = "HRACTUALIZACIONES\\INSTALLERS\\" + instaladoresPath + "\\" + instalador[0].NombreTecnico;/*ruta instalador*/
                                             var domainData = itemAnio.ToString() + ";" + moduloNombreCorto + ";" + instalacionMaster.VersionDisponible + ";" + instalacionMaster.NroDescarga.ToString() + ";" + instalacionMaster.TipoActualizacion;/*data extra para despues del cierre app*/
-                                            var abreInstalador = (carpetaSetup != "SETUP") ? Util.Util.AbrirAppExterna(Util.Util.Variables.RutaInstalacionHR + instaladorPath, AppExternaCerrada_Event, domainData)
-                                                : Util.Util.AbrirAppExternaEspecial(Util.Util.Variables.RutaInstalacionHR + instaladorPath, AppExternaCerrada_Event, domainData);
+                                            var abreInstalador = (carpetaSetup != "SETUP") ? Util.Util.AbrirAppExterna(Util.Util.RutaInstalacionHR + instaladorPath, AppExternaCerrada_Event, domainData)
+                                                : Util.Util.AbrirAppExternaEspecial(Util.Util.RutaInstalacionHR + instaladorPath, AppExternaCerrada_Event, domainData);
                                             if (!abreInstalador)
                                             {
                                                 AutoClosingMessageBox.Show($"No se pudo abrir la aplcación, itente nuevamente. Si el problema persiste contacte a mesa de ayuda!", "Advertencia (mensaje se cerrara: 5 segundos...)", 7000, MessageBoxIcon.Warning);
@@ -1651,7 +1651,7 @@ namespace CL.CyvaVio.Win
             var anioRedSeleccionado = cmbRedAnio.SelectedValue.ToString();
             var productoRedSeleccionado = cmbRedProductos.SelectedValue.ToString();
             #region HRactualizaciones_Ruta-Descarga
-            string outputFileName = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES" + "\\DOCS\\versiones.csv";
+            string outputFileName = Util.Util.RutaInstalacionHR + "HRACTUALIZACIONES" + "\\DOCS\\versiones.csv";
             #endregion
             if (File.Exists(outputFileName))
             {

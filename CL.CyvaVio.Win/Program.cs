@@ -36,8 +36,8 @@ namespace CL.CyvaVio.Win
         /// </summary>
         public static void EstableceAmbienteLocal()
         {
-            Util.Util.Variables.RutaInstalacionHR = Util.Util.TraeRutaInstalacion();
-            string rutaHRActualizaciones = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES\\";
+            Util.Util.RutaInstalacionHR = Util.Util.TraeRutaInstalacion();
+            string rutaHRActualizaciones = Util.Util.RutaInstalacionHR + "HRACTUALIZACIONES\\";
             foreach (string carpeta in new[] { "BD", "DOCS", "INSTALLERS", "INSTALLERS\\INSTARED", "UPDATES" })
                 Directory.CreateDirectory(rutaHRActualizaciones + carpeta);
 
@@ -58,7 +58,7 @@ namespace CL.CyvaVio.Win
                 using (WebClient client = new WebClient())
                 {
                     byte[] versiones = client.DownloadData(Util.Util.UrlArchivoCsv);
-                    File.WriteAllBytes(Util.Util.Variables.RutaInstalacionHR + Util.Util.CarpetaDescargaArchivoVersiones + "versiones.csv", versiones);
+                    File.WriteAllBytes(Util.Util.RutaInstalacionHR + Util.Util.CarpetaDescargaArchivoVersiones + "versiones.csv", versiones);
                 }
             }
             catch (WebException)

@@ -19,7 +19,7 @@ namespace HRActualizaciones.Tests
         public LibreriasTests(AmbienteHR ambiente)
         {
             this.ambiente = ambiente;
-            Util.Variables.RutaInstalacionHR = ambiente.RutaHR;
+            Util.RutaInstalacionHR = ambiente.RutaHR;
             ambiente.EscribirVersiones("2026;REN;3.1.4;1;M;http://127.0.0.1:1/paquetes/2026_REN_3.1.4.zip");
         }
 
@@ -120,7 +120,7 @@ namespace HRActualizaciones.Tests
             Directory.CreateDirectory(ambiente.Base + "/vacio/HRACTUALIZACIONES/BD");
             try
             {
-                Util.Variables.RutaInstalacionHR = carpeta;
+                Util.RutaInstalacionHR = carpeta;
                 accessDal.OpenBaseDatos("HRACTUALIZACIONES", out ADODB.Connection conexion);
                 Assert.Equal("Fail", accessDal.estadoDB);
                 Assert.Empty(accessDal.ObtenerProducto("HRACTUALIZACIONES"));
@@ -142,7 +142,7 @@ namespace HRActualizaciones.Tests
             }
             finally
             {
-                Util.Variables.RutaInstalacionHR = ambiente.RutaHR;
+                Util.RutaInstalacionHR = ambiente.RutaHR;
             }
         }
     }

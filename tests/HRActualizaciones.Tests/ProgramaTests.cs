@@ -24,7 +24,7 @@ namespace HRActualizaciones.Tests
         public ProgramaTests(AmbienteHR ambiente)
         {
             this.ambiente = ambiente;
-            Util.Variables.RutaInstalacionHR = ambiente.RutaHR;
+            Util.RutaInstalacionHR = ambiente.RutaHR;
             Util.WorkerParams.WorkerPool.Clear();
             ambiente.EscribirVersiones("2026;REN;3.1.4;1;M;http://127.0.0.1:1/paquetes/2026_REN_3.1.4.zip");
         }

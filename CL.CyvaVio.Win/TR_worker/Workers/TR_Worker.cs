@@ -32,7 +32,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
         {
             formMainInstancia = Application.OpenForms.OfType<FormMain>().LastOrDefault();
 
-            string carpetaHRActualizaciones = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES\\";
+            string carpetaHRActualizaciones = Util.Util.RutaInstalacionHR + "HRACTUALIZACIONES\\";
             carpetaInstaladores = carpetaHRActualizaciones + "INSTALLERS\\";
             carpetaInstaladoresInstaRed = carpetaInstaladores + "INSTARED\\";
             carpetaActualizaciones = carpetaHRActualizaciones + "UPDATES\\";

@@ -293,7 +293,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
 
                             if (Util.Util.ExisteAmbienteLocalInstalado() & tempFolderExists & carpetaRuta.Contains("Temp"))
                             {
-                                string destination = rutaDescompresionZip.Replace(Path.GetTempPath() + "HRACTUALIZACIONESTemp" + @"\", Util.Util.Variables.RutaInstalacionHR);
+                                string destination = rutaDescompresionZip.Replace(Path.GetTempPath() + "HRACTUALIZACIONESTemp" + @"\", Util.Util.RutaInstalacionHR);
                                 Util.Util.CopiarArchivos(rutaDescompresionZip, destination, true, true);
                             }
 
@@ -448,7 +448,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 //-- INSERTA AL INICIO --
                 InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = itemAnio.ToString(), NombreCorto = nombreCorto, VersionInstalada = moduloLocal != null ? moduloLocal.VersionHomologada : string.Empty, EstadoModulo = estadoModulo, EstadoWorker = 1, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
-                string rutaArchivoVersiones = Util.Util.Variables.RutaInstalacionHR + "HRACTUALIZACIONES\\DOCS\\versiones.csv";
+                string rutaArchivoVersiones = Util.Util.RutaInstalacionHR + "HRACTUALIZACIONES\\DOCS\\versiones.csv";
                 if (File.Exists(rutaArchivoVersiones))
                 {
                     var versionesList = Util.Util.ObtenerArchivoVersiones(rutaArchivoVersiones, ";");
@@ -690,7 +690,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     {
                         if (Directory.Exists(rutaArchivo))
                         {
-                            if (Util.Util.CopiarArchivos(rutaArchivo, Util.Util.Variables.RutaInstalacionHR, true, true))
+                            if (Util.Util.CopiarArchivos(rutaArchivo, Util.Util.RutaInstalacionHR, true, true))
                             {
                                 instalado = true;
                                 TR_Worker_Instalado(paramsInstalado);
@@ -906,7 +906,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
 
                 using (WebClient client = new WebClient())
                 {
-                    client.Headers.Add("Authorization", "Bearer " + Util.Util.WorkerParams.token);
+                    client.Headers.Add("Authorization", "Bearer " + Util.Util.token);
 
                     if (invocaDesdeModuloRed)
                     {
