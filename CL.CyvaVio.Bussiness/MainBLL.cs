@@ -38,7 +38,7 @@ namespace CL.CyvaVio.Bussiness
                 PlusEnterprise plusEnterprise = this.ObtenerPlusEnterprise(itemAnio);
                 string rabNombre = null, radNombre = null;
 
-                if (plusEnterprise.HRTipo == 'E'.ToString())
+                if (plusEnterprise.HRTipo == "E")
                 {
                     productosCatalogo = this.productosFullCatalogo.Where(o => !o.ProductoRed && o.IdGlpar != "2").ToList();
                     rabNombre = "RAB-ENT"; radNombre = "RAD-ENT";
@@ -150,7 +150,6 @@ namespace CL.CyvaVio.Bussiness
 
         public short ObtenerProductoEstado(Producto itemProducto, int itemAnio, bool anioLicenciado)
         {
-            var productosGlparPorAnioDevelop = this.productosGlparPorAnio.Where(o => int.Parse(o.Anio) == itemAnio && itemProducto.IdGlpar == o.IdGlpar).ToList();
             var archivoLocal = this.ObtenerArchivoLocal(itemAnio).Where(o => o.NombreProducto == itemProducto.Descripcion).FirstOrDefault();
             Util.Util.Enumeraciones.ModuloEstado retorno;
             if (archivoLocal != null)
@@ -391,7 +390,7 @@ namespace CL.CyvaVio.Bussiness
                     List<Producto> productosCatalogo = null;
                     var plusEnterprise = this.ObtenerPlusEnterprise(itemAnio);
 
-                    if (plusEnterprise.HRTipo == 'E'.ToString())
+                    if (plusEnterprise.HRTipo == "E")
                     {
                         int productoRabRadExcluyente = itemAnio > 2020 ? 6 : 8;
                         productosCatalogo = this.productosFullCatalogo.Where(o => !o.ProductoRed && o.IdGlpar != "2" && o.Id != productoRabRadExcluyente).ToList();
@@ -505,13 +504,13 @@ namespace CL.CyvaVio.Bussiness
                     var versiones = Util.Util.ObtenerArchivoVersiones(filePath, ";");
                     var ultimaVersionDisponibleVersion =
                             archivoLocal == null ?
-                            versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto && o[4]=='M'.ToString()).Select(o => o[2]).OrderBy(o => o, Util.Util.ComparadorVersiones).LastOrDefault() :
+                            versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto && o[4]=="M").Select(o => o[2]).OrderBy(o => o, Util.Util.ComparadorVersiones).LastOrDefault() :
                             versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto).Select(o => o[2]).OrderBy(o => o, Util.Util.ComparadorVersiones).LastOrDefault();
                     if (ultimaVersionDisponibleVersion != null)
                     {
                         var ultimaVersionDisponibleNroDescarga =
                             archivoLocal == null ? 
-                                versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto && o[2] == ultimaVersionDisponibleVersion && o[4]== 'M'.ToString()).Select(o => int.Parse(o[3])).Max() :
+                                versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto && o[2] == ultimaVersionDisponibleVersion && o[4]== "M").Select(o => int.Parse(o[3])).Max() :
                                 versiones.Where(o => int.Parse(o[0]) == itemAnio && o[1] == nombreCorto && o[2] == ultimaVersionDisponibleVersion).Select(o => int.Parse(o[3])).Max()
                             ;
                         versionDisponible = ultimaVersionDisponibleVersion + " " + ultimaVersionDisponibleNroDescarga.ToString();
@@ -548,10 +547,10 @@ namespace CL.CyvaVio.Bussiness
 
             if (!resultado)
             {
-                return 'P'.ToString();
+                return "P";
             }
             
-            return 'E'.ToString();
+            return "E";
         }
 
         public string ObtenerRutConsulta(string itemAnio)
@@ -592,7 +591,7 @@ namespace CL.CyvaVio.Bussiness
                 {
                     var carpetaEnterprise = archivosCarpetasRABRAD.Where(o => o.Contains((itemAnio - 1).ToString().Substring(2))).FirstOrDefault();
                     bool esEnterprise = Util.Util.ObtenerHRArchivosExe(carpetaEnterprise, "Enterprise", false, "xml").Count > 0;
-                    plusEnterprises.Add(new PlusEnterprise { HRAnio = itemAnio, HRNombreCorto = itemAnio > 2020 ? "RAD" : "RAB", HRTipo = esEnterprise ? 'E'.ToString() : 'P'.ToString(), HRTipoDescripcion = esEnterprise ? "HR Enterprise" : "HR Plus" });
+                    plusEnterprises.Add(new PlusEnterprise { HRAnio = itemAnio, HRNombreCorto = itemAnio > 2020 ? "RAD" : "RAB", HRTipo = esEnterprise ? "E" : "P", HRTipoDescripcion = esEnterprise ? "HR Enterprise" : "HR Plus" });
                 }
 
                 this.accessDal.InsertarPlusEnterprise("HRACTUALIZACIONES", plusEnterprises);
@@ -617,7 +616,7 @@ namespace CL.CyvaVio.Bussiness
                         VersionInstalada = itemArchivoLocal.VersionHomologada,
                         EstadoWorker = (int)WorkerTask.WorkerEstado.Instalado,
                         NroDescarga = 1,
-                        TipoActualizacion = 'M'.ToString(),
+                        TipoActualizacion = "M",
                         FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss")
                     };
                     workers.Add(worker);

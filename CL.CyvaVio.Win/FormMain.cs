@@ -196,7 +196,7 @@ namespace CL.CyvaVio.Win
             };
             btnCheckActualizaciones.Click += new System.EventHandler(btnComprobarActualizaciones_Click);
 
-            var hrProductoPE = mainNegocio.ObtenerPlusEnterprise(int.Parse(itemAnio.ToString()));
+            var hrProductoPE = mainNegocio.ObtenerPlusEnterprise(int.Parse(itemAnio));
             Label lblHRproducto = new Label
             {
                 Name = "lblHR_" + itemAnio,
@@ -282,7 +282,7 @@ namespace CL.CyvaVio.Win
             {
                 var moduloEstado = mainNegocio.ObtenerEstadoDescripcion(itemAnio, item.Descripcion, anioLicenciado);
                 var btnEstado = mainNegocio.ObtenerProductoEstado(itemAnio, item.Descripcion, anioLicenciado);
-                var btnDescripcion = ObtenerDescBotonAccion((short)btnEstado, itemAnio, item.NombreCorto, anioLicenciado);
+                var btnDescripcion = ObtenerDescBotonAccion(btnEstado, itemAnio, item.NombreCorto, anioLicenciado);
 
                 dgvHRmodulo.Rows.Add(new object[] { item.NombreCorto, item.Descripcion, moduloEstado, string.Empty, btnDescripcion });
                 dgvHRmodulo.Rows.Add(new object[] { null, "", null, null, null });//celdallena tiene que validar true
@@ -824,7 +824,7 @@ namespace CL.CyvaVio.Win
 
                 var moduloEstado = mainNegocio.ObtenerEstadoDescripcion_ByNombreCorto(itemAnio, moduloNombreCorto, anioLicenciado);
                 var btnEstado = mainNegocio.ObtenerProductoEstado_ByNombreCorto(itemAnio, moduloNombreCorto, anioLicenciado);
-                var btnDescripcion = ObtenerDescBotonAccion((short)btnEstado, itemAnio, moduloNombreCorto, anioLicenciado);
+                var btnDescripcion = ObtenerDescBotonAccion(btnEstado, itemAnio, moduloNombreCorto, anioLicenciado);
 
                 string modVersionInstalada, modVersionDisponible;
                 ObtenerLabelVersion(itemAnio, moduloNombreCorto, anioLicenciado, out modVersionInstalada, out modVersionDisponible);
@@ -868,7 +868,7 @@ namespace CL.CyvaVio.Win
             var anioLicenciado = mainNegocio.ObtenerEstadoLicenciado(itemAnio);
             var moduloEstado = mainNegocio.ObtenerEstadoDescripcion_ByNombreCorto(itemAnio, moduloNombreCortoNuevo, anioLicenciado);
             var btnEstado = mainNegocio.ObtenerProductoEstado_ByNombreCorto(itemAnio, moduloNombreCortoNuevo, anioLicenciado);
-            var btnDescripcion = ObtenerDescBotonAccion((short)btnEstado, itemAnio, moduloNombreCortoNuevo, anioLicenciado);
+            var btnDescripcion = ObtenerDescBotonAccion(btnEstado, itemAnio, moduloNombreCortoNuevo, anioLicenciado);
 
             string modVersionInstalada, modVersionDisponible;
             ObtenerLabelVersion(itemAnio, moduloNombreCortoNuevo, anioLicenciado, out modVersionInstalada, out modVersionDisponible);

@@ -307,12 +307,7 @@ namespace WindowsFormsApp
 
         private List<WorkerTask> ObtenerEstadoWorkerHRProductos()
         {
-            double minutosBefore = double.Parse("30") * -1;
-            string currentTime;
-            DateTime SystemTime = System.DateTime.Now;
-            SystemTime = SystemTime.AddMinutes(minutosBefore);
-            currentTime = SystemTime.ToString();
-            return this.accessDal.ObtenerEstadoWorkerHRProductos(currentTime);
+            return this.accessDal.ObtenerEstadoWorkerHRProductos(DateTime.Now.AddMinutes(-30).ToString());
         }
 
         public List<int> ObtenerRangoCompletoAnios()
@@ -440,7 +435,7 @@ namespace WindowsFormsApp
                 string nombreModuleAB = null;
                 string nombreModuleAD = null;
                 var plusEnterprise = ObtenerPlusEnterprise(itemAnio);
-                if (plusEnterprise?.HRTipo == Char.ToString('E'))
+                if (plusEnterprise?.HRTipo == "E")
                 {
                     listaProductos = this.productosFullCatalogo.Where(o => o.ProductoRed == false && o.IdGlpar != "2").ToList();
                     nombreModuleAB = "RAB-ENT";

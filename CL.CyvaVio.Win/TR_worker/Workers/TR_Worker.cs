@@ -89,7 +89,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             if (workerDescargado == null)
                 return false;
 
-            string carpetaRuta = tipoActualizacion == 'M'.ToString() ? carpetaInstaladores : carpetaActualizaciones;
+            string carpetaRuta = tipoActualizacion == "M" ? carpetaInstaladores : carpetaActualizaciones;
             return !verificaCarpeta || Directory.Exists($"{carpetaRuta}{itemAnio}_{moduloNombreCorto}_{workerDescargado.VersionDisponible}");
         }
 

@@ -92,13 +92,13 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
 
                 string[] paramsArray = paramsCollection.Split(";");
 
-                int accionID = int.Parse(paramsArray[0].ToString());
+                int accionID = int.Parse(paramsArray[0]);
                 Producto itemProducto = mainNegocio.productosFullCatalogo.Where(o => o.NombreCorto == paramsArray[2]).First();
 
                 switch (accionID)
                 {
                     case 1:
-                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], EstadoModulo = int.Parse(paramsArray[3].ToString()), EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], EstadoModulo = int.Parse(paramsArray[3]), EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                         formMainInstancia.SetearBarraProgresoVisible(int.Parse(paramsArray[1]), paramsArray[2], false);
                         formMainInstancia.SetearMensajesUIFinProceso(int.Parse(paramsArray[1]), paramsArray[2], accionID, true, true);
@@ -106,7 +106,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         break;
 
                     case 2:
-                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[4].ToString(), EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[4], EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                         char tipoActualizacion = char.Parse(paramsArray[4]);
                         short estadoBoton = 4;
@@ -124,7 +124,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         break;
 
                     case 3:
-                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[4].ToString(), EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[4], EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                         char tipoActualizacion2 = char.Parse(paramsArray[4]);
                         short estadoBoton2 = 4;
@@ -142,7 +142,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         break;
 
                     case 5:
-                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[3].ToString(), VersionDisponible = paramsArray[4], NroDescarga = int.Parse(paramsArray[5]), EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[3], VersionDisponible = paramsArray[4], NroDescarga = int.Parse(paramsArray[5]), EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                         formMainInstancia.SetearLabelVersion(paramsArray[1], paramsArray[2], "", "Version disponible:  -.-");
                         formMainInstancia.SetearBotonAccionFormato(paramsArray[1], paramsArray[2], 1);
@@ -393,8 +393,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
         {
             string[] paramsArray = paramsCollection.Split(";");
 
-            string versionInstaladaloGuardar = paramsArray[2];
-            InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = 6, EstadoModulo = 4, TipoActualizacion = paramsArray[4], VersionInstalada = paramsArray[2], VersionDisponible = versionInstaladaloGuardar, NroDescarga = int.Parse(paramsArray[3]), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+            InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = 6, EstadoModulo = 4, TipoActualizacion = paramsArray[4], VersionInstalada = paramsArray[2], VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
             char tipoActualizacion = char.Parse(paramsArray[4]);
             string carpetaRuta = tipoActualizacion == 'M' ? carpetaInstaladores : carpetaActualizaciones;
@@ -435,11 +434,10 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             try
             {
                 string[] workerID = parameters[0].ToString().Split("_");
-                int itemAnio = int.Parse(parameters[1].ToString());
+                int itemAnio = (int)parameters[1];
                 string nombreCorto = parameters[2].ToString();
-                int idPeriodo = int.Parse(workerID[2]);
-                ArchivoLocal moduloLocal = parameters[3] != null ? (ArchivoLocal)parameters[3] : null;
-                int estadoModulo = int.Parse(parameters[4].ToString());
+                ArchivoLocal moduloLocal = (ArchivoLocal)parameters[3];
+                int estadoModulo = (int)parameters[4];
                 bool anioLicenciado = (bool)parameters[5];
                 bool comprobacionManual = (bool)parameters[6];
                 bool continuaDescarga = false;
@@ -468,7 +466,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                             WorkerTask workerInstalado = workerList.Where(o => o.EstadoWorker == 6).LastOrDefault(); //estado: instalado
                             WorkerTask workerDescargado = workerList.Where(o => o.EstadoWorker == 3).LastOrDefault(); //estado: descargado
 
-                            if ((bool)comprobacionManual && moduloLocal == null || anioLicenciado && moduloLocal == null || ultimoAnio && moduloLocal == null || tipoActualizacion == 'M' && moduloLocal == null)
+                            if (comprobacionManual && moduloLocal == null || anioLicenciado && moduloLocal == null || ultimoAnio && moduloLocal == null || tipoActualizacion == 'M' && moduloLocal == null)
                             {
                                 if (tipoActualizacion == 'M')
                                 {
@@ -477,7 +475,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                     if (workerDescargado == null)
                                     {
                                         continuaDescarga = true;
-                                        string workerID_newValue = $"{workerID[0] + "_" + workerID[1] + "_" + 2.ToString()}"; //estado: descargando
+                                        string workerID_newValue = $"{workerID[0]}_{workerID[1]}_2"; //estado: descargando
                                         TR_Worker_Descargando(workerID_newValue, params_info);
                                     }
                                     else
@@ -490,7 +488,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                             //Hay una master nueva
                                             continuaDescarga = true;
 
-                                            string workerID_newValue = $"{workerID[0] + "_" + workerID[1] + "_" + 2.ToString()}"; //estado: descargando
+                                            string workerID_newValue = $"{workerID[0]}_{workerID[1]}_2"; //estado: descargando
                                             TR_Worker_Descargando(workerID_newValue, params_info);
                                         }
                                         else if (resultVersion == 0)
@@ -498,7 +496,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                             if (resultDescarga < 0)
                                             {
                                                 continuaDescarga = true;
-                                                string workerID_newValue = $"{workerID[0] + "_" + workerID[1] + "_" + 2.ToString()}"; //estado: descargando
+                                                string workerID_newValue = $"{workerID[0]}_{workerID[1]}_2"; //estado: descargando
                                                 TR_Worker_Descargando(workerID_newValue, params_info);
                                             }
                                             else
@@ -517,7 +515,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                 }
 
                             }
-                            else if (((bool)comprobacionManual && moduloLocal != null) || tipoActualizacion == 'M')
+                            else if ((comprobacionManual && moduloLocal != null) || tipoActualizacion == 'M')
                             {
                                 //-- MASTER & ACTUALIZACION (TipoActualizacion. Por motivo COMPROBACION_MANUAL) --
                                 int resultVersion = Util.Util.CompareVersionStrings(workerInstalado.VersionInstalada, versionDisponible);
@@ -528,7 +526,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                     //Hay una actualizacion nueva
                                     continuaDescarga = true;
 
-                                    string workerID_newValue = $"{workerID[0] + "_" + workerID[1] + "_" + 2.ToString()}"; //estado: descargando
+                                    string workerID_newValue = $"{workerID[0]}_{workerID[1]}_2"; //estado: descargando
                                     TR_Worker_Descargando(workerID_newValue, params_info);
                                 }
                                 else if (resultVersion == 0)
@@ -536,7 +534,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                     if (resultDescarga < 0)
                                     {
                                         continuaDescarga = true;
-                                        string workerID_newValue = $"{workerID[0] + "_" + workerID[1] + "_" + 2.ToString()}"; //estado: descargando
+                                        string workerID_newValue = $"{workerID[0]}_{workerID[1]}_2"; //estado: descargando
                                         TR_Worker_Descargando(workerID_newValue, params_info);
                                     }
                                     else
@@ -737,7 +735,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                      .LastOrDefault(); //estado: instalado
 
                 WorkerTask workerDescargado =
-                           workerList.Where(o => o.TipoActualizacion == ('M'.ToString())
+                           workerList.Where(o => o.TipoActualizacion == "M"
                                               && o.EstadoWorker == 3)
                                      .LastOrDefault(); //estado: descargado
 
@@ -776,7 +774,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     .LastOrDefault(); //estado: instalado
 
                 WorkerTask workerDescargado =
-                    workerList.Where(o => o.TipoActualizacion == 'A'.ToString()
+                    workerList.Where(o => o.TipoActualizacion == "A"
                                           && o.EstadoWorker == 3)
                     .LastOrDefault(); //estado: descargado
 
@@ -819,7 +817,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             }
             else if (archivoLocal != null && worker == null)
             {
-                WorkerTask newWorker = new WorkerTask() { Anio = archivoLocal.Anio.ToString(), NombreCorto = archivoLocal.NombreCorto, VersionInstalada = archivoLocal.VersionHomologada, EstadoWorker = 6, NroDescarga = 1, TipoActualizacion = 'M'.ToString(), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") };
+                WorkerTask newWorker = new WorkerTask() { Anio = archivoLocal.Anio.ToString(), NombreCorto = archivoLocal.NombreCorto, VersionInstalada = archivoLocal.VersionHomologada, EstadoWorker = 6, NroDescarga = 1, TipoActualizacion = "M", FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") };
                 result = InsertarWorker("HRACTUALIZACIONES", newWorker);
             }
             else if (archivoLocal == null && worker != null)
@@ -1029,7 +1027,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     break;
 
                 case 4: //EstadoWorker Error
-                    var lastWorker = ObtenerWorker(int.Parse(itemAnio.ToString()), nombreCorto).Where(o => o.EstadoWorker != 0 && o.EstadoWorker != 4).LastOrDefault();
+                    var lastWorker = ObtenerWorker(itemAnio, nombreCorto).Where(o => o.EstadoWorker != 0 && o.EstadoWorker != 4).LastOrDefault();
 
                     if (lastWorker != null)
                     {
