@@ -674,7 +674,7 @@ namespace CL.CyvaVio.Win
             var row = dgvHRmodulo.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null && r.Cells[0].Value.ToString().Equals(moduloNombreCorto)).First();
 
             var anioLicenciado = mainNegocio.ObtenerEstadoLicenciado(int.Parse(anio));
-            botonAccion = (botonAccion == 2)? ((anioLicenciado)? botonAccion : (short)5): botonAccion;
+            botonAccion = (botonAccion == (short)EstadoBoton.Actualizar)? ((anioLicenciado)? botonAccion : (short)EstadoBoton.Desactivado): botonAccion;
 
             switch (botonAccion)
             {

@@ -132,8 +132,8 @@ namespace WindowsFormsApp
                     foreach (var itemProducto in productosPorAnio)
                     {
                         var workerlocal = accessDal.ObtenerWorker(itemAnio, itemProducto.NombreCorto);
-                        var estadoWorkerFinalizado = workerlocal.Where(o => o.EstadoWorker == 6).LastOrDefault();
-                        var estadoWorkerDescargado = workerlocal.Where(o => o.EstadoWorker == 3).LastOrDefault();
+                        var estadoWorkerFinalizado = workerlocal.Where(o => o.EstadoWorker == (int)Util.WorkerEstado.Instalado).LastOrDefault();
+                        var estadoWorkerDescargado = workerlocal.Where(o => o.EstadoWorker == (int)Util.WorkerEstado.Descargado).LastOrDefault();
                         var archivoProducto = archivosLocalesPorAnio.Where(o => o.NombreCorto == itemProducto.NombreCorto).FirstOrDefault();
                         var itemProductoFileItem = fileLines.Where(o => o[0] == itemAnio.ToString() && o[1] == itemProducto.NombreCorto).OrderBy(o => o[2], Util.ComparadorVersiones).ThenBy(o => int.Parse(o[3])).LastOrDefault();
                         if (itemProductoFileItem != null)
@@ -302,7 +302,7 @@ namespace WindowsFormsApp
         public bool PuedeActualizarHRActualizaciones()
         {
             var wr = this.ObtenerEstadoWorkerHRProductos();
-            return (wr.Count == 0) ? true : wr.Where(o => o.EstadoWorker.Value == 2 || o.EstadoWorker.Value == 5).Count() == 0;
+            return (wr.Count == 0) ? true : wr.Where(o => o.EstadoWorker.Value == (int)Util.WorkerEstado.Descargando || o.EstadoWorker.Value == (int)Util.WorkerEstado.Instalando).Count() == 0;
         }
 
         private List<WorkerTask> ObtenerEstadoWorkerHRProductos()

@@ -85,7 +85,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
         public bool TieneActualizacionDescargada(int itemAnio, string moduloNombreCorto, string tipoActualizacion, bool verificaCarpeta)
         {
             WorkerTask workerDescargado = ObtenerWorker(itemAnio, moduloNombreCorto)
-                .Where(o => o.TipoActualizacion == tipoActualizacion && o.EstadoWorker == 3).LastOrDefault(); //estado: descargado
+                .Where(o => o.TipoActualizacion == tipoActualizacion && o.EstadoWorker == (int)Util.Util.WorkerEstado.Descargado).LastOrDefault();
             if (workerDescargado == null)
                 return false;
 

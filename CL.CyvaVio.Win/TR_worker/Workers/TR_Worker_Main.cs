@@ -1,6 +1,7 @@
 #region --LIBRERIAS USADAS--
 
 using CL.CyvaVio.Bussiness;
+using CL.CyvaVio.Data.Enums;
 using CL.CyvaVio.Entity;
 using CL.CyvaVio.Util;
 using System;
@@ -98,7 +99,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 switch (accionID)
                 {
                     case 1:
-                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], EstadoModulo = int.Parse(paramsArray[3]), EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], EstadoModulo = int.Parse(paramsArray[3]), EstadoWorker = (int)Util.Util.WorkerEstado.Error, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                         formMainInstancia.SetearBarraProgresoVisible(int.Parse(paramsArray[1]), paramsArray[2], false);
                         formMainInstancia.SetearMensajesUIFinProceso(int.Parse(paramsArray[1]), paramsArray[2], accionID, true, true);
@@ -106,17 +107,16 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         break;
 
                     case 2:
-                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[4], EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[4], EstadoWorker = (int)Util.Util.WorkerEstado.Error, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                         char tipoActualizacion = char.Parse(paramsArray[4]);
-                        short estadoBoton = 4;
                         string carpetaRuta = tipoActualizacion == 'M' ? carpetaInstaladores : carpetaActualizaciones;
                         string nombreArchivo = $"{paramsArray[1]}_{paramsArray[2]}_{paramsArray[3]}";
 
                         Util.Util.BorrarArchivos(carpetaRuta, nombreArchivo);
 
                         formMainInstancia.SetearLabelVersion(paramsArray[1], paramsArray[2], "", "Version disponible:  -.-");
-                        formMainInstancia.SetearBotonAccionFormato(paramsArray[1], paramsArray[2], estadoBoton);
+                        formMainInstancia.SetearBotonAccionFormato(paramsArray[1], paramsArray[2], (short)EstadoBoton.Comprobar);
                         formMainInstancia.SetearBarraProgresoVisible(int.Parse(paramsArray[1]), paramsArray[2], false);
                         formMainInstancia.SetearComboPlusEnterpriseEnabled(paramsArray[1], paramsArray[2], true);
 
@@ -124,17 +124,16 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         break;
 
                     case 3:
-                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[4], EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[4], EstadoWorker = (int)Util.Util.WorkerEstado.Error, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                         char tipoActualizacion2 = char.Parse(paramsArray[4]);
-                        short estadoBoton2 = 4;
                         string carpetaRuta2 = tipoActualizacion2 == 'M' ? carpetaInstaladores : carpetaActualizaciones;
                         string nombreArchivo2 = $"{paramsArray[1]}_{paramsArray[2]}_{paramsArray[3]}";
 
                         Util.Util.BorrarArchivos(carpetaRuta2, nombreArchivo2);
 
                         formMainInstancia.SetearLabelVersion(paramsArray[1], paramsArray[2], "", "Version disponible:  -.-");
-                        formMainInstancia.SetearBotonAccionFormato(paramsArray[1], paramsArray[2], estadoBoton2);
+                        formMainInstancia.SetearBotonAccionFormato(paramsArray[1], paramsArray[2], (short)EstadoBoton.Comprobar);
                         formMainInstancia.SetearBarraProgresoVisible(int.Parse(paramsArray[1]), paramsArray[2], false);
                         formMainInstancia.SetearComboPlusEnterpriseEnabled(paramsArray[1], paramsArray[2], false);
 
@@ -142,10 +141,10 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         break;
 
                     case 5:
-                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[3], VersionDisponible = paramsArray[4], NroDescarga = int.Parse(paramsArray[5]), EstadoWorker = 4, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                        InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[1], NombreCorto = paramsArray[2], TipoActualizacion = paramsArray[3], VersionDisponible = paramsArray[4], NroDescarga = int.Parse(paramsArray[5]), EstadoWorker = (int)Util.Util.WorkerEstado.Error, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                         formMainInstancia.SetearLabelVersion(paramsArray[1], paramsArray[2], "", "Version disponible:  -.-");
-                        formMainInstancia.SetearBotonAccionFormato(paramsArray[1], paramsArray[2], 1);
+                        formMainInstancia.SetearBotonAccionFormato(paramsArray[1], paramsArray[2], (short)EstadoBoton.Instalar);
 
                         AutoClosingMessageBox.Show("Error en proceso [Instalando] producto: " + itemProducto.Descripcion + ", intente nuevamente. Si el problema persiste contacte a mesa de ayuda!", "Error (mensaje se cerrara: 5 segundos...)", 7000, MessageBoxIcon.Error);
                         break;
@@ -168,7 +167,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             catch (Exception) { anioLicenciado = bool.Parse(paramsArray[2]); }
 
             short estadoModulo = mainNegocio.ObtenerProductoEstado_ByNombreCorto(int.Parse(paramsArray[0]), paramsArray[1], anioLicenciado);
-            InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = 0, EstadoModulo = estadoModulo, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+            InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = (int)Util.Util.WorkerEstado.NoAccion, EstadoModulo = estadoModulo, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
         }
 
         /// <summary>
@@ -297,7 +296,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                 Util.Util.CopiarArchivos(rutaDescompresionZip, destination, true, true);
                             }
 
-                            InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), TipoActualizacion = paramsArray[4], EstadoModulo = estadoModulo, EstadoWorker = 3, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                            InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), TipoActualizacion = paramsArray[4], EstadoModulo = estadoModulo, EstadoWorker = (int)Util.Util.WorkerEstado.Descargado, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                             if (estadoModulo != 4) //outdated
                             {
@@ -308,11 +307,11 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                     var tieneMasterPeriodoActual = TieneMasterParaInstalarEnModuloDesactualizado(int.Parse(paramsArray[0]), paramsArray[1]);
                                     var tieneActualizacionPeriodoActual = TieneActualizacionParaInstalarEnModuloDesactualizado(int.Parse(paramsArray[0]), paramsArray[1]);
 
-                                    estadoAccion = tieneMasterPeriodoActual ? (short)1 : tieneActualizacionPeriodoActual ? (short)2 : (short)5;
+                                    estadoAccion = tieneMasterPeriodoActual ? (short)EstadoBoton.Instalar : tieneActualizacionPeriodoActual ? (short)EstadoBoton.Actualizar : (short)EstadoBoton.Desactivado;
                                 }
                                 else
                                 {
-                                    estadoAccion = 1;
+                                    estadoAccion = (short)EstadoBoton.Instalar;
                                 }
 
                                 string versionDisponible = "Version disponible: " + paramsArray[2] + " s" + paramsArray[3];
@@ -325,14 +324,14 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                                 var batFiles = Directory.GetFiles(rutaDescompresionZip, "*.bat", SearchOption.AllDirectories);
                                 foreach (string itemBatFile in batFiles) Util.Util.EjecutarBat(itemBatFile);
 
-                                formMainInstancia.SetearMensajesUIFinProceso(int.Parse(paramsArray[0]), paramsArray[1], 3, true, true);
+                                formMainInstancia.SetearMensajesUIFinProceso(int.Parse(paramsArray[0]), paramsArray[1], (int)TareaWorker.DescargaBeta, true, true);
 
                                 var workerID_newValue = $"{paramsArray[0]}_{paramsArray[1]}_5"; //estado instalando
                                 TR_Worker_Instalando(workerID_newValue, paramsCollection);
                             }
                             else
                             {
-                                formMainInstancia.SetearBotonAccionFormato(paramsArray[0], paramsArray[1], 5);
+                                formMainInstancia.SetearBotonAccionFormato(paramsArray[0], paramsArray[1], (short)EstadoBoton.Desactivado);
                                 formMainInstancia.SetearBarraProgresoVisible(int.Parse(paramsArray[0]), paramsArray[1], false);
                                 formMainInstancia.SetearComboPlusEnterpriseEnabled(paramsArray[0], paramsArray[1], true);
                             }
@@ -393,7 +392,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
         {
             string[] paramsArray = paramsCollection.Split(";");
 
-            InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = 6, EstadoModulo = 4, TipoActualizacion = paramsArray[4], VersionInstalada = paramsArray[2], VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+            InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = (int)Util.Util.WorkerEstado.Instalado, EstadoModulo = 4, TipoActualizacion = paramsArray[4], VersionInstalada = paramsArray[2], VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
             char tipoActualizacion = char.Parse(paramsArray[4]);
             string carpetaRuta = tipoActualizacion == 'M' ? carpetaInstaladores : carpetaActualizaciones;
@@ -411,7 +410,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             string versionDisponible = "Version disponible: " + paramsArray[2] + " s" + paramsArray[3];
             formMainInstancia.SetearLabelVersion(paramsArray[0], paramsArray[1], versionInstalada, versionDisponible);
             formMainInstancia.SetearModuloEstado(paramsArray[0], paramsArray[1], estadoModulo);
-            formMainInstancia.SetearBotonAccionFormato(paramsArray[0], paramsArray[1], 5);
+            formMainInstancia.SetearBotonAccionFormato(paramsArray[0], paramsArray[1], (short)EstadoBoton.Desactivado);
             formMainInstancia.MostrarRutaInstalacion();
         }
 
@@ -444,7 +443,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 bool ultimoAnio = mainNegocio.aniosRangoCompletoList.Last() == itemAnio;
 
                 //-- INSERTA AL INICIO --
-                InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = itemAnio.ToString(), NombreCorto = nombreCorto, VersionInstalada = moduloLocal != null ? moduloLocal.VersionHomologada : string.Empty, EstadoModulo = estadoModulo, EstadoWorker = 1, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = itemAnio.ToString(), NombreCorto = nombreCorto, VersionInstalada = moduloLocal != null ? moduloLocal.VersionHomologada : string.Empty, EstadoModulo = estadoModulo, EstadoWorker = (int)Util.Util.WorkerEstado.Comprobando, FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                 string rutaArchivoVersiones = Util.Util.RutaInstalacionHR + "HRACTUALIZACIONES\\DOCS\\versiones.csv";
                 if (File.Exists(rutaArchivoVersiones))
@@ -463,8 +462,8 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         if (itemAnioArchivo == itemAnio && nombreCortoArchivo == nombreCorto)
                         {
                             List<WorkerTask> workerList = ObtenerWorker(itemAnio, nombreCorto);
-                            WorkerTask workerInstalado = workerList.Where(o => o.EstadoWorker == 6).LastOrDefault(); //estado: instalado
-                            WorkerTask workerDescargado = workerList.Where(o => o.EstadoWorker == 3).LastOrDefault(); //estado: descargado
+                            WorkerTask workerInstalado = workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Instalado).LastOrDefault();
+                            WorkerTask workerDescargado = workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Descargado).LastOrDefault();
 
                             if (comprobacionManual && moduloLocal == null || anioLicenciado && moduloLocal == null || ultimoAnio && moduloLocal == null || tipoActualizacion == 'M' && moduloLocal == null)
                             {
@@ -557,7 +556,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     //informacion al dia, pristino
                     //Aca NO se debe mandar al error, ya que el executable no fue inicializado (Primera ves que se lee)                    
                     //Worker PARCHE (actualizar UI)
-                    formMainInstancia.SetearMensajesUIFinProceso(itemAnio, nombreCorto, 1, true, true);
+                    formMainInstancia.SetearMensajesUIFinProceso(itemAnio, nombreCorto, (int)TareaWorker.Comprobando, true, true);
 
                     //Si se inicio por comprobacion pristino y el modulo no fue considerado: no hay version instalada, se buscaba uno que tenga version instalada (es contrario a eso), y no existe uno. Por eso confunde pristino con desactualizado
                     string params_noAccion = $"{itemAnio};{nombreCorto};{anioLicenciado}";
@@ -590,12 +589,12 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 bool anioLicenciado = mainNegocio.ObtenerEstadoLicenciado(int.Parse(paramsArray[0]));
                 short estadoModulo = mainNegocio.ObtenerProductoEstado_ByNombreCorto(int.Parse(paramsArray[0]), paramsArray[1], anioLicenciado);
 
-                InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = 2, EstadoModulo = estadoModulo, TipoActualizacion = paramsArray[4], VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = (int)Util.Util.WorkerEstado.Descargando, EstadoModulo = estadoModulo, TipoActualizacion = paramsArray[4], VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                 string versionDisponible = "Version disponible: " + paramsArray[2] + " s" + paramsArray[3];
                 formMainInstancia.SetearModuloEstado(paramsArray[0], paramsArray[1], estadoModulo);
                 formMainInstancia.SetearLabelVersion(paramsArray[0], paramsArray[1], "", versionDisponible);
-                formMainInstancia.SetearMensajesUIFinProceso(int.Parse(paramsArray[0]), paramsArray[1], 2, false, true);
+                formMainInstancia.SetearMensajesUIFinProceso(int.Parse(paramsArray[0]), paramsArray[1], (int)TareaWorker.Descargando, false, true);
                 formMainInstancia.SetearBarraProgresoVisible(int.Parse(paramsArray[0]), paramsArray[1], true);
                 formMainInstancia.SetearComboPlusEnterpriseEnabled(paramsArray[0], paramsArray[1], false);
 
@@ -640,8 +639,8 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
 
                     workerList = ObtenerWorker(int.Parse(paramsArray[0]), paramsArray[1]);
 
-                    workerInstalado = workerList.Where(o => o.EstadoWorker == 6).LastOrDefault(); //estado: instalado
-                    workerDescargado = workerList.Where(o => o.EstadoWorker == 3).LastOrDefault(); //estado: descargado
+                    workerInstalado = workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Instalado).LastOrDefault();
+                    workerDescargado = workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Descargado).LastOrDefault();
                 }
                 else
                 {
@@ -657,8 +656,8 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     }
 
                     workerList = ObtenerWorker(int.Parse(paramsArray[0]), paramsArray[1]);
-                    workerInstalado = workerList.Where(o => o.EstadoWorker == 6).LastOrDefault(); //estado: instalado
-                    workerDescargado = workerList.Where(o => o.EstadoWorker == 3).LastOrDefault(); //estado: descargado
+                    workerInstalado = workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Instalado).LastOrDefault();
+                    workerDescargado = workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Descargado).LastOrDefault();
 
                     paramsArray[2] = workerDescargado.VersionDisponible;
                     paramsArray[3] = workerDescargado.NroDescarga.ToString();
@@ -680,7 +679,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 string paramsWorkerError = $"{5};{paramsArray[0]};{paramsArray[1]};{paramsArray[4]};{paramsArray[2]};{paramsArray[3]}";
                 string paramsInstalado = string.Join(";", paramsArray);
 
-                InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = 5, EstadoModulo = estadoModulo, TipoActualizacion = paramsArray[4], VersionInstalada = workerInstalado != null ? workerInstalado.VersionInstalada : null, VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
+                InsertarWorker("HRACTUALIZACIONES", new WorkerTask() { Anio = paramsArray[0], NombreCorto = paramsArray[1], EstadoWorker = (int)Util.Util.WorkerEstado.Instalando, EstadoModulo = estadoModulo, TipoActualizacion = paramsArray[4], VersionInstalada = workerInstalado != null ? workerInstalado.VersionInstalada : null, VersionDisponible = paramsArray[2], NroDescarga = int.Parse(paramsArray[3]), FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") });
 
                 if (tipoActualizacion != 'M') // (o, es diferente a masters... o,) INDIVIDUAL = (tipoActualizacion == 'A' || tipoActualizacion == 'N')
                 {
@@ -709,7 +708,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     if (!instalado)
                     {
                         //Worker PARCHE (actualizar UI)
-                        formMainInstancia.SetearMensajesUIFinProceso(int.Parse(paramsArray[0]), paramsArray[1], 5, true, true);
+                        formMainInstancia.SetearMensajesUIFinProceso(int.Parse(paramsArray[0]), paramsArray[1], (int)TareaWorker.Instalando, true, true);
                     }
                 }
             }
@@ -731,13 +730,13 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             if (workerList.Count > 0)
             {
                 WorkerTask workerInstalado =
-                           workerList.Where(o => o.EstadoWorker == 6)
-                                     .LastOrDefault(); //estado: instalado
+                           workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Instalado)
+                                     .LastOrDefault();
 
                 WorkerTask workerDescargado =
                            workerList.Where(o => o.TipoActualizacion == "M"
-                                              && o.EstadoWorker == 3)
-                                     .LastOrDefault(); //estado: descargado
+                                              && o.EstadoWorker == (int)Util.Util.WorkerEstado.Descargado)
+                                     .LastOrDefault();
 
                 if (workerInstalado != null && workerDescargado != null)
                 {
@@ -770,13 +769,13 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             if (workerList.Count > 0)
             {
                 WorkerTask workerInstalado =
-                    workerList.Where(o => o.EstadoWorker == 6)
-                    .LastOrDefault(); //estado: instalado
+                    workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Instalado)
+                    .LastOrDefault();
 
                 WorkerTask workerDescargado =
                     workerList.Where(o => o.TipoActualizacion == "A"
-                                          && o.EstadoWorker == 3)
-                    .LastOrDefault(); //estado: descargado
+                                          && o.EstadoWorker == (int)Util.Util.WorkerEstado.Descargado)
+                    .LastOrDefault();
 
                 if (workerInstalado != null && workerDescargado != null)
                 {
@@ -817,7 +816,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             }
             else if (archivoLocal != null && worker == null)
             {
-                WorkerTask newWorker = new WorkerTask() { Anio = archivoLocal.Anio.ToString(), NombreCorto = archivoLocal.NombreCorto, VersionInstalada = archivoLocal.VersionHomologada, EstadoWorker = 6, NroDescarga = 1, TipoActualizacion = "M", FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") };
+                WorkerTask newWorker = new WorkerTask() { Anio = archivoLocal.Anio.ToString(), NombreCorto = archivoLocal.NombreCorto, VersionInstalada = archivoLocal.VersionHomologada, EstadoWorker = (int)Util.Util.WorkerEstado.Instalado, NroDescarga = 1, TipoActualizacion = "M", FechaOperacion = DateTime.Now.ToString("dd/MM/yyy HH:mm:ss") };
                 result = InsertarWorker("HRACTUALIZACIONES", newWorker);
             }
             else if (archivoLocal == null && worker != null)
@@ -842,7 +841,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                 {
                     ArchivoLocal archivoLocal = archivoLocalList.Where(o => o.NombreCorto == itemProducto.NombreCorto).FirstOrDefault();
                     WorkerTask worker = workerList.Where(o => o.NombreCorto == itemProducto.NombreCorto
-                                                              && o.EstadoWorker == 6).LastOrDefault(); //estado: instalado
+                                                              && o.EstadoWorker == (int)Util.Util.WorkerEstado.Instalado).LastOrDefault();
 
                     ActualizarVersionInstalada(archivoLocal, worker, itemProducto);
                 }
@@ -861,7 +860,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             {
                 ArchivoLocal archivoLocal = archivoLocalList.Where(o => o.NombreCorto == itemProducto.NombreCorto).FirstOrDefault();
                 WorkerTask worker = workerList.Where(o => o.NombreCorto == itemProducto.NombreCorto &&
-                                                          o.EstadoWorker == 6).LastOrDefault(); //estado: instalado
+                                                          o.EstadoWorker == (int)Util.Util.WorkerEstado.Instalado).LastOrDefault();
 
                 ActualizarVersionInstalada(archivoLocal, worker, itemProducto);
             }
@@ -881,7 +880,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
             {
                 ArchivoLocal archivoLocal = archivoLocalList.Where(o => o.NombreCorto == itemProducto.NombreCorto).FirstOrDefault();
                 WorkerTask worker = workerList.Where(o => o.NombreCorto == itemProducto.NombreCorto &&
-                                                          o.EstadoWorker == 6).LastOrDefault(); //estado: instalado
+                                                          o.EstadoWorker == (int)Util.Util.WorkerEstado.Instalado).LastOrDefault();
 
                 ActualizarVersionInstalada(archivoLocal, worker, itemProducto);
             }
@@ -1027,7 +1026,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     break;
 
                 case 4: //EstadoWorker Error
-                    var lastWorker = ObtenerWorker(itemAnio, nombreCorto).Where(o => o.EstadoWorker != 0 && o.EstadoWorker != 4).LastOrDefault();
+                    var lastWorker = ObtenerWorker(itemAnio, nombreCorto).Where(o => o.EstadoWorker != (int)Util.Util.WorkerEstado.NoAccion && o.EstadoWorker != (int)Util.Util.WorkerEstado.Error).LastOrDefault();
 
                     if (lastWorker != null)
                     {
@@ -1074,10 +1073,10 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         {
                             if (workerList.Count <= 0) continue;
 
-                            WorkerTask workerInstalado = workerList.Where(o => o.EstadoWorker == 6).LastOrDefault();
+                            WorkerTask workerInstalado = workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Instalado).LastOrDefault();
                             if (workerInstalado == null) continue;
 
-                            WorkerTask workerDescargado = workerList.Where(o => o.EstadoWorker == 3).LastOrDefault();
+                            WorkerTask workerDescargado = workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Descargado).LastOrDefault();
                             if (workerDescargado == null) continue;
 
                             int resultVersion = Util.Util.CompareVersionStrings(workerInstalado.VersionInstalada, workerDescargado.VersionDisponible);
@@ -1097,7 +1096,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                         }
                         else //desistalado
                         {
-                            if (workerList.Count > 0 && workerList.Where(o => o.EstadoWorker == 3).LastOrDefault() != null)
+                            if (workerList.Count > 0 && workerList.Where(o => o.EstadoWorker == (int)Util.Util.WorkerEstado.Descargado).LastOrDefault() != null)
                             {
                                 //Se descargo una actualizacion y se proceso el modulo por hrupdater.rdp, worker listo para instalar
                                 eval = true;
