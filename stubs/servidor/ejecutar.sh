@@ -13,7 +13,8 @@ case "$programa" in
   *) echo "unknown program: $programa" >&2; exit 2 ;;
 esac
 dotnet build "$raiz/HRActualizaciones.slnx" -nologo -v q
-pgrep -f "servidor.py" >/dev/null || { nohup "$raiz/stubs/servidor/iniciar.sh" "$carpeta" >/tmp/servidor-actualizaciones.log 2>&1 & sleep 3; }
+#the server from a subshell that exits at once, so it is no child of the program (taskkill /T ends the program's tree)
+pgrep -f "servidor.py" >/dev/null || { (nohup "$raiz/stubs/servidor/iniciar.sh" "$carpeta" >/tmp/servidor-actualizaciones.log 2>&1 &); sleep 3; }
 if [ -z "${DISPLAY:-}" ]; then
   export DISPLAY=:99
   pgrep -x Xvfb >/dev/null || { Xvfb :99 -screen 0 1400x900x24 >/dev/null 2>&1 & sleep 1; }
