@@ -17,7 +17,7 @@ dotnet build "$raiz/HRActualizaciones.slnx" -nologo -v q
 pgrep -f "servidor.py" >/dev/null || { (nohup "$raiz/stubs/servidor/iniciar.sh" "$carpeta" >/tmp/servidor-actualizaciones.log 2>&1 &); sleep 3; }
 if [ -z "${DISPLAY:-}" ]; then
   export DISPLAY=:99
-  pgrep -x Xvfb >/dev/null || { Xvfb :99 -screen 0 1400x900x24 >/dev/null 2>&1 & sleep 1; }
+  pgrep -x Xvfb >/dev/null || { (Xvfb :99 -screen 0 1400x900x24 >/dev/null 2>&1 &); sleep 1; } #no child of the program either
 fi
 key1="$(sed -n 's/^Key1=//p' /Vblnprd.ini 2>/dev/null | tr -d '\r')"
 if [ -n "$key1" ]; then
