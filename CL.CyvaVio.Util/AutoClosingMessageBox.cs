@@ -34,6 +34,9 @@ namespace CL.CyvaVio.Util
                 case MessageBoxIcon.Asterisk:
                     MessageBox.Show(text, caption, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     break;
+                default:
+                    MessageBox.Show(text, caption, MessageBoxButtons.OK, information);
+                    break;
             }
 
         }

@@ -323,7 +323,7 @@ namespace CL.CyvaVio.Util
                 obj.Add("emlUsr", EmlUsuarioToken);
                 obj.Add("uidUsr", PwdUsuarioToken);
 
-                WebClient http = new WebClient();
+                using WebClient http = new WebClient();
 
                 http.Headers[HttpRequestHeader.ContentType] = "application/json; charset=utf-8";
                 http.UploadString(UrlToken, JsonSerializer.Serialize(obj));
@@ -400,7 +400,7 @@ namespace CL.CyvaVio.Util
                     foreach (DirectoryInfo subDir in dirs)
                     {
                         string destinoCarpeta = Path.Combine(carpetaDestino, subDir.Name);
-                        CopiarArchivos(subDir.FullName, destinoCarpeta, copiarSubdirectorios, true);
+                        CopiarArchivos(subDir.FullName, destinoCarpeta, copiarSubdirectorios, excluirArchivosBat);
                     }
                 }
 
@@ -620,7 +620,7 @@ namespace CL.CyvaVio.Util
                 {
                     f.Opacity = progress;
                     f.Refresh();
-                    progress = progress * stepValue;
+                    progress += stepValue / 100;
                 }
             }
             else
