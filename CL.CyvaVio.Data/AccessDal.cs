@@ -433,13 +433,19 @@ namespace CL.CyvaVio.Data
             if (!TablaExiste(baseDatosNombre, tablaNombre))
             {
                 OpenBaseDatos(baseDatosNombre, out connectionBase);
-                object recordAffected;
-                connectionBase.Execute(Resources.ResourceManager.GetString(tablaNombre), out recordAffected);
-                if (TablaExiste(baseDatosNombre, tablaNombre))
+                try
                 {
-                    creada = true;
+                    object recordAffected;
+                    connectionBase.Execute(Resources.ResourceManager.GetString(tablaNombre), out recordAffected);
+                    if (TablaExiste(baseDatosNombre, tablaNombre))
+                    {
+                        creada = true;
+                    }
                 }
-                CloseBaseDatos(connectionBase);
+                finally
+                {
+                    CloseBaseDatos(connectionBase);
+                }
             }
 
             return creada;
@@ -509,10 +515,12 @@ namespace CL.CyvaVio.Data
                 OpenBaseDatos(baseDatosNombre, out connectionBase);
                 object recordAffected;
                 connectionBase.Execute(string.Format(@"DROP TABLE {0}", tablaNombre), out recordAffected);
+                CloseBaseDatos(connectionBase);
                 return true;
             }
             catch
             {
+                CloseBaseDatos(connectionBase);
                 return false;
             }
         }
@@ -653,8 +661,8 @@ namespace CL.CyvaVio.Data
                 OpenBaseDatos(baseDatosNombre, out connectionBase);
                 object recordAffected;
                 connectionBase.Execute("update HRWorkerTask set HRAnio = '" + Escapar(worker.Anio) + "', HRNombreCorto = '" + Escapar(worker.NombreCorto) + "', HRVersionInstalada = '" + Escapar(worker.VersionInstalada) +
-                    "', HRVersionDisponible = '" + Escapar(worker.VersionDisponible) + "', HRNroDescarga = " + worker.NroDescarga.ToString() + ",HRTipoActualizacion = '" + Escapar(worker.TipoActualizacion) + "',HREstadoModulo = " +
-                    worker.EstadoModulo.ToString() + ", HREstadoWorker = " + worker.EstadoWorker.ToString() + ", HRFechaOperacion = '" + Escapar(worker.FechaOperacion) + "' where HRId = " + worker.Id.ToString(), out recordAffected);
+                    "', HRVersionDisponible = '" + Escapar(worker.VersionDisponible) + "', HRNroDescarga = " + worker.NroDescarga.GetValueOrDefault().ToString() + ",HRTipoActualizacion = '" + Escapar(worker.TipoActualizacion) + "',HREstadoModulo = " +
+                    worker.EstadoModulo.GetValueOrDefault().ToString() + ", HREstadoWorker = " + worker.EstadoWorker.GetValueOrDefault().ToString() + ", HRFechaOperacion = '" + Escapar(worker.FechaOperacion) + "' where HRId = " + worker.Id.ToString(), out recordAffected);
 
                 CloseBaseDatos(connectionBase);
                 return true;
@@ -807,10 +815,12 @@ namespace CL.CyvaVio.Data
                 OpenBaseDatos(baseDatosNombre, out connectionBase);
                 object recordAffected;
                 connectionBase.Execute("SELECT TOP 1 " + columnaNombre + " FROM " + tablaNombre, out recordAffected);
+                CloseBaseDatos(connectionBase);
             }
             catch
             {
                 flag = false;
+                CloseBaseDatos(connectionBase);
             }
 
             return flag;
