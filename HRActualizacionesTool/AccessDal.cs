@@ -86,6 +86,7 @@ namespace WindowsFormsApp
             }
             catch (Exception)
             {
+                itemResultado = null; //sin lectura no se sabe si hay trabajos en curso
                 CloseBaseDatos(connectionBase);
             }
             return itemResultado;

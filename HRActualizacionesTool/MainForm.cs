@@ -302,7 +302,7 @@ namespace WindowsFormsApp
         public bool PuedeActualizarHRActualizaciones()
         {
             var wr = this.ObtenerEstadoWorkerHRProductos();
-            return (wr.Count == 0) ? true : wr.Where(o => o.EstadoWorker.Value == (int)Util.WorkerEstado.Descargando || o.EstadoWorker.Value == (int)Util.WorkerEstado.Instalando).Count() == 0;
+            return (wr == null) ? false : (wr.Count == 0) ? true : wr.Where(o => o.EstadoWorker.Value == (int)Util.WorkerEstado.Descargando || o.EstadoWorker.Value == (int)Util.WorkerEstado.Instalando).Count() == 0;
         }
 
         private List<WorkerTask> ObtenerEstadoWorkerHRProductos()

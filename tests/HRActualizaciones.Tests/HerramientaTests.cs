@@ -192,6 +192,9 @@ namespace HRActualizaciones.Tests
                 Assert.True(mainForm.PuedeActualizarHRActualizaciones());
                 InsertarWorker(5, DateTime.Now.AddMinutes(-5));
                 Assert.False(mainForm.PuedeActualizarHRActualizaciones());
+                Util.RutaInstalacionHR = ambiente.Base + "/sinbase\\"; //the local database can't be read: no telling that nothing is busy
+                Assert.False(mainForm.PuedeActualizarHRActualizaciones());
+                Util.RutaInstalacionHR = ambiente.RutaHR;
             });
             BorrarWorkersOcupados();
         }
