@@ -1043,6 +1043,7 @@ namespace CL.CyvaVio.Win
         {
             notifyIcon.BalloonTipText = mensaje;
             notifyIcon.ShowBalloonTip(segundosVisible * 1000);//se mostrara durante el tiempo en milisegundos
+            notifyIcon.BalloonTipClicked -= new EventHandler(notifyIcon_BalloonTipClicked);
             notifyIcon.BalloonTipClicked += new EventHandler(notifyIcon_BalloonTipClicked);
         }
 
@@ -1677,6 +1678,11 @@ namespace CL.CyvaVio.Win
                     btnRedDescargar.Enabled = true;
                     AutoClosingMessageBox.Show($"No existe archivo disponible para descarga, intente mas tarde!", "Advertencia (mensaje se cerrara: 5 segundos...)", 7000, MessageBoxIcon.Warning);
                 }
+            }
+            else
+            {
+                btnRedDescargar.Enabled = true;
+                AutoClosingMessageBox.Show($"No existe archivo disponible para descarga, intente mas tarde!", "Advertencia (mensaje se cerrara: 5 segundos...)", 7000, MessageBoxIcon.Warning);
             }
         }
 

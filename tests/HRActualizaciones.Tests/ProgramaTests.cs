@@ -184,6 +184,13 @@ namespace HRActualizaciones.Tests
         {
             ConFormMain(() =>
             {
+                MethodInfo descargar = typeof(FormMain).GetMethod("btnRedDescargar_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+                File.Delete(ambiente.Docs + "versiones.csv"); //not fetched: the button says so and comes back
+                int vistos = AmbienteHR.Mensajes.Count;
+                descargar.Invoke(formMain, new object[] { null, EventArgs.Empty });
+                Assert.True(Control<Button>("btnRedDescargar").Enabled);
+                Assert.Contains("No existe archivo disponible para descarga, intente mas tarde!", AmbienteHR.Mensajes.Skip(vistos));
+
                 string url = AmbienteHR.ServirPaquete("2026_RAD-RED_2.0.1.zip", ("HRRADRED26.exe", new byte[] { 3 }));
                 ambiente.EscribirVersiones("2026;RAD-RED;2.0.1;1;M;" + url);
                 var trWorker = new TR_Worker_Main();
@@ -194,7 +201,7 @@ namespace HRActualizaciones.Tests
                 string descargado = ambiente.RutaHR + "HRACTUALIZACIONES\\INSTALLERS\\INSTARED\\2026_RAD-RED_2.0.1.zip";
                 AmbienteHR.Esperar(() => File.Exists(descargado) && new FileInfo(descargado).Length > 0);
 
-                int vistos = AmbienteHR.Mensajes.Count;
+                vistos = AmbienteHR.Mensajes.Count;
                 trWorker.DescargarDesdeURL(trWorker.carpetaInstaladoresInstaRed, new object[] { null, "2026;RAD-RED;2.0.2;;M;http://127.0.0.1:1/paquetes;True" }, true);
                 AmbienteHR.Esperar(() => AmbienteHR.Mensajes.Skip(vistos).Contains("Error en la descarga, porfavor itente mas tarde!"));
 
@@ -202,7 +209,7 @@ namespace HRActualizaciones.Tests
                 ambiente.EscribirVersiones("2026;RAD-RED;2.0.9;1;M;http://127.0.0.1:1/paquetes/2026_RAD-RED_2.0.9.zip", "2026;RAD-RED;2.0.10;1;M;" + url);
                 Control<ComboBox>("cmbRedAnio").SelectedItem = 2026;
                 Control<ComboBox>("cmbRedProductos").SelectedValue = "RAD-RED";
-                typeof(FormMain).GetMethod("btnRedDescargar_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(formMain, new object[] { null, EventArgs.Empty });
+                descargar.Invoke(formMain, new object[] { null, EventArgs.Empty });
                 descargado = descargado.Replace("2.0.1", "2.0.10");
                 AmbienteHR.Esperar(() => File.Exists(descargado) && new FileInfo(descargado).Length > 0);
             });

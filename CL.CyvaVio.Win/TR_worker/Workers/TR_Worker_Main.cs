@@ -185,7 +185,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
 
                     BackgroundWorker bw = new BackgroundWorker() { WorkerSupportsCancellation = true };
                     bw.DoWork += new DoWorkEventHandler(InitWork_Comprobando);
-                    bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Thread_TR_Worker_Completed);
+                    bw.RunWorkerCompleted += (o, e) => Thread_TR_Worker_Completed(o, e, workerID);
                     bw.RunWorkerAsync(job_parameters);
                 }
             }
@@ -242,7 +242,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     object[] job_parameters = { workerID, paramsCollection };
                     BackgroundWorker bw = new BackgroundWorker() { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
                     bw.DoWork += new DoWorkEventHandler(InitWork_Descargando);
-                    bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Thread_TR_Worker_Completed);
+                    bw.RunWorkerCompleted += (o, e) => Thread_TR_Worker_Completed(o, e, workerID);
                     bw.RunWorkerAsync(job_parameters);
                 }
             }
@@ -376,7 +376,7 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
                     object[] job_parameters = { workerID, paramsCollection };
                     BackgroundWorker bw = new BackgroundWorker() { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
                     bw.DoWork += new DoWorkEventHandler(InitWork_Instalando);
-                    bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Thread_TR_Worker_Completed);
+                    bw.RunWorkerCompleted += (o, e) => Thread_TR_Worker_Completed(o, e, workerID);
                     bw.ProgressChanged += new ProgressChangedEventHandler(Thread_TR_Worker_ProgressChanged);
                     bw.RunWorkerAsync(job_parameters);
                 }
@@ -1121,15 +1121,13 @@ namespace CL.CyvaVio.Win.TR_worker.Workers
         }
 
         // This event handler deals with the results of the background operation.
-        public static void Thread_TR_Worker_Completed(object sender, RunWorkerCompletedEventArgs e)
+        public static void Thread_TR_Worker_Completed(object sender, RunWorkerCompletedEventArgs e, String jobID)
         {
-            String jobID = (String)((Object[])e.Result)[0];
             // First, handle the case where an exception was thrown.                        
             BackgroundWorker bw = (BackgroundWorker)sender;
             if (e.Error != null)
             {
                 bw.CancelAsync();
-                return;
             }
 
             Util.Util.WorkerParams.WorkerPool.Remove(jobID);
