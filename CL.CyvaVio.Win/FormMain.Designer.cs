@@ -204,6 +204,7 @@ namespace CL.CyvaVio.Win
             // 
             // cmbRedProductos
             // 
+            this.cmbRedProductos.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cmbRedProductos.Font = new System.Drawing.Font("Segoe UI", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point);
             this.cmbRedProductos.FormattingEnabled = true;
             this.cmbRedProductos.Location = new System.Drawing.Point(229, 81);
@@ -214,6 +215,7 @@ namespace CL.CyvaVio.Win
             // 
             // cmbRedAnio
             // 
+            this.cmbRedAnio.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cmbRedAnio.Font = new System.Drawing.Font("Segoe UI", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point);
             this.cmbRedAnio.FormattingEnabled = true;
             this.cmbRedAnio.Location = new System.Drawing.Point(229, 37);
